@@ -1,0 +1,172 @@
+using Bricscad.ApplicationServices;
+using Bricscad.EditorInput;
+using Teigha.Runtime;
+using Bricscad.Windows;
+using ELNERIO.Command;
+using ELNERIO.Views;
+using System.Windows.Forms;
+
+namespace ELNERIO
+{
+    /// <summary>
+    /// Entry points for every command the plug-in registers; each one only builds the matching
+    /// command object or dialog and hands control to it, so behaviour changes belong in those
+    /// classes.
+    /// </summary>
+    class Commands
+    {
+        [CommandMethod("ObleRa_ABOUT")]
+        public static void ELNERIO_ABOUT()
+        {
+            // The using block disposes the About form once the modal dialog returns.
+            using (FrmAbout fl = new FrmAbout())
+            {
+                fl.ShowDialog();
+               
+            }
+        }
+
+        [CommandMethod("ObleRa_ACTIVATE")]
+        public static void ELNERIO_ACTIVE()
+        {
+            Active active = new Active();
+            active.RunCommand();
+        }
+        
+        [CommandMethod("ObleRa_DEACTIVATE")]
+        public static void ELNERIO_DEACTIVE()
+        {
+            ELNERIO.Command.DeActive deactive = new Command.DeActive();
+            deactive.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_OPTIONS")]
+        public static void ELNERIO_OPTIONS()
+        {
+            using (FrmSettings Options = new FrmSettings())
+            {
+                Options.ShowDialog();
+            }
+        }
+        
+        /// <summary>
+        /// UsePickSet lets the transfer start from objects already selected, and Session runs it in
+        /// application context so it can act across documents rather than inside one document's
+        /// command.
+        /// </summary>
+        [CommandMethod("ObleRa_TRANSFER", CommandFlags.UsePickSet | CommandFlags.Redraw | CommandFlags.Session)]
+        public static void ELNERIO_OBLERA()
+        {
+            ObleRa cmdObleRa = new Command.ObleRa();
+            cmdObleRa.RunCommand();
+        }
+        
+        [CommandMethod("ObleRa_CONNECT_OBLERA")]
+        public static void ELNERIO_CONNECT_OBLERA()
+        {
+            CONNECT_OBLERA cmdObleRa = new Command.CONNECT_OBLERA();
+            cmdObleRa.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_LOCK_X")]
+        public static void ELNERIO_LOCK_X()
+        {
+            LOCK_X cmdLockX = new Command.LOCK_X();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_LOCK_Y")]
+        public static void ELNERIO_LOCK_Y()
+        {
+            LOCK_Y cmdLockX = new Command.LOCK_Y();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_LOCK_Z")]
+        public static void ELNERIO_LOCK_Z()
+        {
+            LOCK_Z cmdLockX = new Command.LOCK_Z();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_SET_Z")]
+        public static void ELNERIO_SET_Z()
+        {
+            SET_Z cmdLockX = new Command.SET_Z();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_P2D")]
+        public static void ELNERIO_P2D()
+        {
+            P2D cmdLockX = new Command.P2D();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_P_XY_Z")]
+        public static void ELNERIO_P_XY_Z()
+        {
+            P_XY_Z cmdLockX = new Command.P_XY_Z();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_LOCK_MODE")]
+        public static void ELNERIO_CONNECT_LOCK_MODE()
+        {
+            CONNECT_LOCK_MODE cmdLockX = new Command.CONNECT_LOCK_MODE();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_FIX_MODE")]
+        public static void ELNERIO_CONNECT_FIX_MODE()
+        {
+            CONNECT_FIX_MODE cmdLockX = new Command.CONNECT_FIX_MODE();
+            cmdLockX.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_CONNECT_MARKER")]
+        public static void ELNERIO_CONNECTMARKER()
+        {
+            ConnectMarker connectMarker = new Command.ConnectMarker();
+            connectMarker.RunCommand();
+        }
+        
+        /// <summary>
+        /// Modal keeps marker creation from running while another command is active.
+        /// </summary>
+        [CommandMethod("ObleRa_CREATE_MARKER", CommandFlags.Modal)]
+        public static void ELNERIO_CREATEMARKER()
+        {
+            CreateMarker createMarker = new Command.CreateMarker();
+            createMarker.RunCommand();
+        }
+
+        /// <summary>
+        /// Modal keeps line creation from running while another command is active.
+        /// </summary>
+        [CommandMethod("ObleRa_CREATE_MODELLINE", CommandFlags.Modal)]
+        public static void ELNERIO_CREATEMODELLINE()
+        {
+            CreateModelLine createModelLine = new Command.CreateModelLine();
+            createModelLine.RunCommand();
+        }
+
+        /// <summary>
+        /// Registered without Modal or Session, unlike the plain model line command.
+        /// </summary>
+        [CommandMethod("ObleRa_CREATE_MODELLINE_PROJECTION")]
+        public static void ELNERIO_CREATEMODELLINEPROJECTION()
+        {
+            CreateModelLineProjection createmodelline = new Command.CreateModelLineProjection();
+            createmodelline.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_VIEWLOG")]
+        public static void ELNERIO_VIEWLOG()
+        {
+            ViewLog createmodelline = new Command.ViewLog();
+            createmodelline.RunCommand();
+        }
+
+    }
+}
