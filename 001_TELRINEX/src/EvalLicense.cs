@@ -39,6 +39,19 @@ namespace TELRINEX
             writeFile();
             WriteRegistryKey();
         }
+		/// <summary>
+		/// Ends a running countdown and saves the time left; without a countdown nothing is written.
+		/// </summary>
+		internal static void Stop()
+		{
+			if (Timer == null) return;
+			Timer.Stop();
+			Timer.Dispose();
+			Timer = null;
+			writeFile();
+			WriteRegistryKey();
+		}
+
 		public static int GetRemainTime()
 		{
 			return evalTime;

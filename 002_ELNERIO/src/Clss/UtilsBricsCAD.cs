@@ -2,7 +2,6 @@ using Bricscad.ApplicationServices;
 using Bricscad.EditorInput;
 using ELNERIO.Clss._4CAD;
 
-using TELRINEX.Common.Enums;
 using TELRINEX.Common.Interface;
 using TELRINEX.Common.Logs;
 
@@ -21,7 +20,6 @@ using Polyline = Teigha.DatabaseServices.Polyline;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 using Teigha.Runtime;
-using Teigha.BoundaryRepresentation;
 
 namespace ELNERIO.Clss
 {

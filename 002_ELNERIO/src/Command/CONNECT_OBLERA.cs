@@ -10,7 +10,6 @@ using Teigha.DatabaseServices;
 using Teigha.Geometry;
 using TELRINEX.Common.Interface;
 using System.Windows;
-using TELRINEX.Common.Model;
 using ResultBuffer = Teigha.DatabaseServices.ResultBuffer;
 using System.Globalization;
 

@@ -4,15 +4,12 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Bricscad.ApplicationServices;
-using Bricscad.Runtime;
 using Bricscad.EditorInput;
 
 using ELNERIO.Clss;
 using TELRINEX.Common.Logs;
 
 using TELRINEX.Common.Interface;
-using TELRINEX.Common.Enums;
-using Teigha.BoundaryRepresentation;
 using System.Globalization;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;

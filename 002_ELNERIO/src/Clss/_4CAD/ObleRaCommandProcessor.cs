@@ -6,16 +6,12 @@ using System.Linq;
 
 using Bricscad.ApplicationServices;
 using Bricscad.EditorInput;
-using Bricscad.Runtime;
 
 using ELNERIO.Clss;
 using TELRINEX.Common.Logs;
-using TELRINEX.Common.Utils;
 using ELNERIO.Clss._4CAD;
 
 using TELRINEX.Common.Interface;
-using TELRINEX.Common.Enums;
-using Teigha.BoundaryRepresentation;
 using Teigha.Runtime;
 using Teigha.DatabaseServices;
 

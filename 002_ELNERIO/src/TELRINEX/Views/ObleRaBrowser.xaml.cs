@@ -7,7 +7,6 @@ using TELRINEX.Common.Interface;
 using System.Windows;
 using TELRINEX.Common.Clss;
 using System.Windows.Controls;
-using BAS;
 
 namespace TELRINEX.Views
 {

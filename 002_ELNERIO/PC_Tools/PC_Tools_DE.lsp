@@ -1,0 +1,2 @@
+; The point-cloud tools, DE.
+(princ)

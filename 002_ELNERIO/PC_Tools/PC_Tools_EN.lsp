@@ -1,0 +1,2 @@
+; The point-cloud tools, EN.
+(princ)

@@ -1,0 +1,8 @@
+using PCViews;
+
+namespace ELNERIO.Views
+{
+    public class PlaneSelection : FrmBasePlaneSelection
+    {
+    }
+}
