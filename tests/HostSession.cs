@@ -49,7 +49,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(DataFolder, "Settings.xml"), Serializer.Serialize(settings));
         }
 
-        public HostSession Start(string proxy = null)
+        public HostSession Start(string proxy = null, bool waitForLoad = true)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(App, "CadHost.exe") + "\" \"" + Path.Combine(App, "ELNERIO.dll") + "\"")
             {
@@ -77,7 +77,7 @@ namespace Tests
                     }
                 }) { IsBackground = true }.Start();
             }
-            WaitFor("Loaded ELNERIO.dll");
+            if (waitForLoad) WaitFor("Loaded ELNERIO.dll");
             return this;
         }
 

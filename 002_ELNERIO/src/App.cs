@@ -40,6 +40,8 @@ namespace ELNERIO
             UpdateChecker.OnNewVersion += UpdateChecker_OnNewVersion;
             UpdateChecker.Check4Update(PluginInfo.plugin);
 
+            TELRINEX.Common.Interface.InterfaceListener.Start();
+
             // Buttons start disabled and are switched on only through the licence validity event.
             Buttons.EnableButtons(false);
         }

@@ -135,6 +135,7 @@ namespace ELNERIO.Views
             };
 
             TELRINEXSettings.WriteSettings(settings);
+            TELRINEX.Common.Interface.InterfaceListener.Start();
 
             #region save language in Statistics, if needed
             TELRINEX.Common.Statistic.Statistics s = StatisticsHelper.Statistics();
