@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using TELRINEX.Common.Clss;
 using Xunit;
@@ -89,6 +90,14 @@ namespace Tests
         }
 
         /// <summary>
+        /// Waits until the host has handled the lines sent so far.
+        /// </summary>
+        public void Sync()
+        {
+            Send("RIBBON").WaitFor("Panel ObleRa_ABOUT");
+        }
+
+        /// <summary>
         /// Waits until the output after the last match holds the text, and returns that output.
         /// </summary>
         public string WaitFor(string text, int seconds = 30)
@@ -120,9 +129,14 @@ namespace Tests
             Write("<Element type=\"point\" uuid=\"pick" + ++picks + "\"><Geometry><Origin3d>" + origin + "</Origin3d><Point3d>" + xyz + "</Point3d></Geometry></Element>");
         }
 
+        /// <summary>
+        /// Writes one message and gives the listener time to read it before the next, as a
+        /// viewer that waits for its user does.
+        /// </summary>
         public void Write(string elements, string version = "3.4")
         {
             File.WriteAllText(InterfaceFile, "<LSE version=\"" + version + "\">" + elements + "</LSE>");
+            Thread.Sleep(700);
         }
 
         /// <summary>
@@ -138,6 +152,27 @@ namespace Tests
         }
 
         public string Log => File.ReadAllText(Path.Combine(DataFolder, "ObleRa4Brics.log"));
+
+        /// <summary>
+        /// Waits until the log holds the text the given number of times.
+        /// </summary>
+        public void WaitForLog(string text, int times = 1)
+        {
+            for (int i = 0; i < 400 && Regex.Matches(File.Exists(Path.Combine(DataFolder, "ObleRa4Brics.log")) ? Log : "", Regex.Escape(text)).Count < times; i++) Thread.Sleep(50);
+            Assert.Equal(times, Regex.Matches(Log, Regex.Escape(text)).Count);
+        }
+
+        /// <summary>
+        /// A session connected to the viewer through the interface file, with the ribbon enabled.
+        /// </summary>
+        public static HostSession Connected()
+        {
+            HostSession host = new HostSession();
+            host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile });
+            host.Start().Send("ObleRa_ACTIVATE", "ObleRa_CONNECT_OBLERA");
+            host.WaitFor("Oblera Connected");
+            return host;
+        }
 
         public void Dispose()
         {

@@ -161,6 +161,23 @@ namespace ELNERIO
             createmodelline.RunCommand();
         }
 
+        /// <summary>
+        /// Modal keeps wall creation from running while another command is active.
+        /// </summary>
+        [CommandMethod("ObleRa_CREATE_WALL", CommandFlags.Modal)]
+        public static void ELNERIO_CREATEWALL()
+        {
+            CreateWall createWall = new Command.CreateWall();
+            createWall.RunCommand();
+        }
+
+        [CommandMethod("ObleRa_ADD_TEXT")]
+        public static void ELNERIO_ADD_TEXT()
+        {
+            AddText addText = new Command.AddText();
+            addText.RunCommand();
+        }
+
         [CommandMethod("ObleRa_VIEWLOG")]
         public static void ELNERIO_VIEWLOG()
         {

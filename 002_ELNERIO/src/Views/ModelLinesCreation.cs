@@ -47,7 +47,7 @@ namespace ELNERIO.Views
         protected override void SetLineType()
         {
             base.Close();
-            BCADCommandUtil.SendCommand("_LT" + "\r" + "ELNERIO_CREATEMODELLINE" + "\r", "");
+            BCADCommandUtil.SendCommand("_LT" + "\r" + "ObleRa_CREATE_MODELLINE" + "\r", "");
         }
 
         /// <summary>

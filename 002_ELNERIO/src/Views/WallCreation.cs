@@ -92,7 +92,7 @@ namespace ELNERIO.Views
             btnHelp.Text = PCResources.Resx.GetString("HELP");
 
             pbPreview.Image = System.Drawing.Image.FromFile(Path.Combine(
-                    Path.GetDirectoryName(typeof(WallCreation).Assembly.Location), "Resources\\img\\Wall1.png"));
+                    Path.GetDirectoryName(typeof(WallCreation).Assembly.Location), "Resources", "img", "Wall1.png"));
 
             tbCommandString.Text = PCResources.Resx.GetString("WALL.PC_FIRST_POINT");
 

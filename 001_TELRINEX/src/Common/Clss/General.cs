@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Media;
+using System.Threading;
 using TELRINEX.Common.Logs;
 
 namespace TELRINEX.Common.Clss
@@ -23,23 +24,27 @@ namespace TELRINEX.Common.Clss
 		public static readonly string SOUND_SUCCESS_FILE = Path.Combine(Path.GetDirectoryName(typeof(General).Assembly.Location), "Resources", "success.wav");
 
 		/// <summary>
-		/// Plays the sound file unless the PlaySound setting is off.
+		/// Plays the sound file unless the PlaySound setting is off. It plays on its own thread, so
+		/// a sound device that hangs holds neither the caller nor the thread pool.
 		/// </summary>
 		public static void PlaySound(string file)
 		{
 			SettingInfo settings = TELRINEXSettings.ReadSettings();
 			if (settings != null && !settings.PlaySound) return;
-			try
+			new Thread(() =>
 			{
-				using (SoundPlayer player = new SoundPlayer(file))
+				try
 				{
-					player.Play();
+					using (SoundPlayer player = new SoundPlayer(file))
+					{
+						player.PlaySync();
+					}
 				}
-			}
-			catch (Exception e)
-			{
-				Log.WriteAsync("Sound not played: " + e.Message);
-			}
+				catch (Exception e)
+				{
+					Log.WriteAsync("Sound not played: " + e.Message);
+				}
+			}) { IsBackground = true }.Start();
 		}
 
 		public static void HelpBrowser()
