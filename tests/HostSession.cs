@@ -50,9 +50,19 @@ namespace Tests
             File.WriteAllText(Path.Combine(DataFolder, "Settings.xml"), Serializer.Serialize(settings));
         }
 
-        public HostSession Start(string proxy = null, bool waitForLoad = true)
+        /// <summary>
+        /// Starts the host with the plug-in, and with the browser stand-in when asked.
+        /// </summary>
+        public HostSession Start(string proxy = null, bool waitForLoad = true, bool browser = false)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(App, "CadHost.exe") + "\" \"" + Path.Combine(App, "ELNERIO.dll") + "\"")
+            string arguments = "\"" + Path.Combine(App, "CadHost.exe") + "\" \"" + Path.Combine(App, "ELNERIO.dll") + "\"";
+            if (browser)
+            {
+                foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll").Where(f => Path.GetFileName(f).StartsWith("xunit") || Path.GetFileName(f) == "Tests.dll"))
+                    File.Copy(file, Path.Combine(App, Path.GetFileName(file)), true);
+                arguments += " \"" + Path.Combine(App, "Tests.dll") + "\"";
+            }
+            ProcessStartInfo start = new ProcessStartInfo("mono", arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -78,7 +88,7 @@ namespace Tests
                     }
                 }) { IsBackground = true }.Start();
             }
-            if (waitForLoad) WaitFor("Loaded ELNERIO.dll");
+            if (waitForLoad) WaitFor(browser ? "Loaded Tests.dll" : "Loaded ELNERIO.dll");
             return this;
         }
 

@@ -102,14 +102,14 @@ namespace Tests
                 host.Pick("4 5 6");
                 host.WaitForLog("MARKER#", 2);
                 host.Send("", "BOX", "0,0", "1,1", "1", "LIST");
-                string list = host.WaitFor("Dictionaries:");
+                string list = host.WaitFor("(end of list)");
                 MatchCollection markers = Regex.Matches(list, @"(\w+) POINT layer=0 color=bylayer \((1000,2000,3000|4000,5000,6000)\)");
                 Assert.Equal(2, markers.Count);
                 string box = Regex.Match(list, @"(\w+) 3DSOLID").Groups[1].Value;
                 host.Send("ObleRa_CONNECT_MARKER", box);
                 host.WaitFor("The selected object is not a marker.");
                 host.Send(markers[0].Groups[1].Value, markers[1].Groups[1].Value, "LIST");
-                Assert.Contains("LINE layer=0 color=rgb(0,0,255) (1000,2000,3000) (4000,5000,6000)", host.WaitFor("Dictionaries:"));
+                Assert.Contains("LINE layer=0 color=rgb(0,0,255) (1000,2000,3000) (4000,5000,6000)", host.WaitFor("(end of list)"));
             }
         }
 
@@ -134,7 +134,7 @@ namespace Tests
                 host.WaitFor("> ObleRa_CREATE_MODELLINE");
                 host.WaitFor("[dialog] ModelLinesCreation 'Model lines'");
                 host.Send("", "LIST");
-                string list = host.WaitFor("Dictionaries:");
+                string list = host.WaitFor("(end of list)");
                 Assert.Equal(3, Regex.Matches(list, @"POINT layer=0 color=bylayer").Count);
                 Assert.Contains("LINE layer=0 color=rgb(0,0,255) (1000,0,0) (0,1000,0)", list);
                 Assert.Contains("LINE layer=0 color=rgb(0,0,255) (0,1000,0) (0,0,0)", list);
@@ -162,7 +162,7 @@ namespace Tests
                 host.Pick("2 2 0");
                 host.WaitForLog("Model line from 2 points created: True");
                 host.Send("", "LIST");
-                Assert.Contains("LINE layer=0 color=rgb(0,0,255) (1000,1000,3000) (2000,2000,3000)", host.WaitFor("Dictionaries:"));
+                Assert.Contains("LINE layer=0 color=rgb(0,0,255) (1000,1000,3000) (2000,2000,3000)", host.WaitFor("(end of list)"));
                 Assert.Single(Regex.Matches(host.Log, "Model line from"));
             }
         }

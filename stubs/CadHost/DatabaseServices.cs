@@ -637,7 +637,7 @@ namespace Teigha.DatabaseServices
             {
                 Name = blockName,
                 Units = UnitsValue.Meters,
-                XrefDatabase = new Database { Filename = fileName }
+                XrefDatabase = new Database { Filename = fileName.Replace('\\', Path.DirectorySeparatorChar) }
             };
             return Table<BlockTable>(BlockTableId).Add(record);
         }

@@ -16,9 +16,9 @@ namespace ELNERIO.Views
     {
         /// <summary>
         /// Static so the chosen import format is visible to other code without the dialog open;
-        /// updated as soon as the combo box changes.
+        /// starts from the saved setting and is updated as soon as the combo box changes.
         /// </summary>
-        public static bool ImpAsDwg = true;
+        public static bool ImpAsDwg = TELRINEXSettings.ReadSettings()?.ImportAsDwg ?? true;
 
         public FrmSettings()
         {

@@ -19,12 +19,13 @@ namespace ELNERIO.Clss._4CAD
         private static bool isSection;
         private static bool GetType(LSEElement element)
         {
-            string left = element.Geometry.Controls.Point3d[0].Value.Split(' ')[2];
-            string right = element.Geometry.Controls.Point3d[1].Value.Split(' ')[2];
-            string lower = element.Geometry.Controls.Point3d[2].Value.Split(' ')[2];
-            string upper = element.Geometry.Controls.Point3d[3].Value.Split(' ')[2];
-            // Only the third space-separated token (Z) of the first four control points is
-            // compared. If left and right share a Z, and lower and upper share a Z, the element
+            bool controls = InterfaceListener.LSE_VERSION > 3.3m;
+            string left = (controls ? element.Geometry.Controls.Point3d[0] : element.Geometry.PX).Value.Split(' ')[2];
+            string right = (controls ? element.Geometry.Controls.Point3d[1] : element.Geometry.NX).Value.Split(' ')[2];
+            string lower = (controls ? element.Geometry.Controls.Point3d[2] : element.Geometry.PY).Value.Split(' ')[2];
+            string upper = (controls ? element.Geometry.Controls.Point3d[3] : element.Geometry.NY).Value.Split(' ')[2];
+            // Only the third space-separated token (Z) of the left, right, lower and upper points
+            // (the first four control points after 3.3, PX, NX, PY and NY before) is compared. If left and right share a Z, and lower and upper share a Z, the element
             // lies flat and counts as a layout, so the result is false. Any Z difference makes it
             // a vertical section. For example, "0 0 5" and "10 0 5" with equal lower and upper Z
             // gives false.
