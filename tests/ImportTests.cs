@@ -17,17 +17,15 @@ namespace Tests
         private static readonly byte[] PNG = File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Resources", "img", "about.png"));
 
         /// <summary>
-        /// A session with the browser stand-in, the given settings, and the element received.
+        /// Starts the host with the browser stand-in and the settings, and sends the elements.
         /// </summary>
-        private static HostSession Received(SettingInfo settings, string element, string version = "3.4")
+        private static void Receive(HostSession host, SettingInfo settings, string elements, string last, string version = "3.4")
         {
-            HostSession host = new HostSession();
             settings.InterfacePath = host.InterfaceFile;
             host.WriteSettings(settings);
             host.Start(browser: true);
-            host.Write(element, version);
-            host.WaitFor("Received ");
-            return host;
+            host.Write(elements, version);
+            host.WaitFor("Received " + last);
         }
 
         private static string Data(HostSession host, string name, string content = null)
@@ -51,11 +49,8 @@ namespace Tests
                 string tiles = Data(host, "Section1.lse", "<LSE version=\"3.4\"><Sheets><Sheet>" + TILES + "</Sheet></Sheets></LSE>");
                 Data(host, "t1.png");
                 Data(host, "t2.png");
-                host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile, ImportAsDwg = false });
-                host.Start(browser: true);
-                host.Write("<Element type=\"section\" uuid=\"s1\" name=\"Section1\"><Geometry><Controls><Point3d>0 0 0</Point3d><Point3d>10 0 0</Point3d><Point3d>5 0 -1</Point3d>"
-                    + "<Point3d>5 0 4</Point3d><Point3d>5 -1 0</Point3d><Point3d>5 1 0</Point3d></Controls></Geometry><Process><References><FilePath>" + tiles + "</FilePath></References></Process></Element>");
-                host.WaitFor("Received s1");
+                Receive(host, new SettingInfo { ImportAsDwg = false }, "<Element type=\"section\" uuid=\"s1\" name=\"Section1\"><Geometry><Controls><Point3d>0 0 0</Point3d><Point3d>10 0 0</Point3d><Point3d>5 0 -1</Point3d>"
+                    + "<Point3d>5 0 4</Point3d><Point3d>5 -1 0</Point3d><Point3d>5 1 0</Point3d></Controls></Geometry><Process><References><FilePath>" + tiles + "</FilePath></References></Process></Element>", "s1");
                 host.Send("BROWSER_INSERT", "s1");
                 host.WaitFor("View Section1_View restored");
                 string list = List(host);
@@ -81,14 +76,10 @@ namespace Tests
         {
             using (HostSession host = new HostSession())
             {
-                string tiles = Data(host, "Layout1.lse", "<LSE version=\"3.3\"><Layer>" + TILES.Replace(" 3\"", " 0\"").Replace("0 0 0\" CornerLeftUpper=\"0 0 0", "0 0 0\" CornerLeftUpper=\"0 3 0").Replace("5 0 0\" CornerLeftUpper=\"5 0 0", "5 0 0\" CornerLeftUpper=\"5 3 0") + "</Layer></LSE>");
+                string tiles = Data(host, "Layout1.lse", "<LSE version=\"3.3\"><Layer><Tile FilePath=\"t1.png\" CornerLeftBottom=\"0 0 0\" CornerLeftUpper=\"0 3 0\" CornerRightBottom=\"5 0 0\" CornerRightUpper=\"5 3 0\"/></Layer></LSE>");
                 Data(host, "t1.png");
-                Data(host, "t2.png");
-                host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile, ImportAsDwg = false, ObleRaProtocol = true, BuildUCSOption = false });
-                host.Start(browser: true);
-                host.Write("<Element type=\"layout\" uuid=\"l1\" name=\"Layout1\"><Geometry><PX>0 0 0</PX><NX>10 0 0</NX><PY>5 -2 0</PY><NY>5 6 0</NY><PZ>5 0 -1</PZ><NZ>5 0 1</NZ></Geometry>"
-                    + "<Process><FilePath>" + tiles + "</FilePath></Process></Element>", "3.3");
-                host.WaitFor("Received l1");
+                Receive(host, new SettingInfo { ImportAsDwg = false, ObleRaProtocol = true, BuildUCSOption = false }, "<Element type=\"layout\" uuid=\"l1\" name=\"Layout1\"><Geometry><PX>0 0 0</PX><NX>10 0 0</NX><PY>5 -2 0</PY><NY>5 6 0</NY><PZ>5 0 -1</PZ><NZ>5 0 1</NZ></Geometry>"
+                    + "<Process><FilePath>" + tiles + "</FilePath></Process></Element>", "l1", "3.3");
                 host.Send("BROWSER_INSERT", "l1");
                 host.WaitFor("View Layout1_View restored");
                 string list = List(host);
@@ -106,11 +97,8 @@ namespace Tests
             {
                 string tiles = Data(host, "Section2.lse", "<LSE version=\"3.4\"><Sheets><Sheet>" + TILES + "</Sheet></Sheets></LSE>");
                 Data(host, "Section2_layout.dwg", "drawing");
-                host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile });
-                host.Start(browser: true);
-                host.Write("<Element type=\"section\" uuid=\"s2\" name=\"Section2\"><Geometry><Controls><Point3d>0 0 0</Point3d><Point3d>10 0 0</Point3d><Point3d>5 -2 0</Point3d><Point3d>5 6 0</Point3d><Point3d>5 0 -1</Point3d><Point3d>5 0 1</Point3d></Controls></Geometry>"
-                    + "<Process><References><FilePath>" + tiles + "</FilePath></References></Process></Element>");
-                host.WaitFor("Received s2");
+                Receive(host, new SettingInfo(), "<Element type=\"section\" uuid=\"s2\" name=\"Section2\"><Geometry><Controls><Point3d>0 0 0</Point3d><Point3d>10 0 0</Point3d><Point3d>5 -2 0</Point3d><Point3d>5 6 0</Point3d><Point3d>5 0 -1</Point3d><Point3d>5 0 1</Point3d></Controls></Geometry>"
+                    + "<Process><References><FilePath>" + tiles + "</FilePath></References></Process></Element>", "s2");
                 host.Send("BROWSER_INSERT", "s2");
                 string list = List(host);
                 Assert.Contains("Section2 \n    xref " + Path.GetDirectoryName(tiles) + "/Section2_layout.dwg units=Meters", list);
@@ -128,11 +116,8 @@ namespace Tests
             using (HostSession host = new HostSession())
             {
                 string cloud = Data(host, "scan.e57", "cloud");
-                host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile });
-                host.Start(browser: true);
-                host.Write("<Element type=\"cloudexport\" uuid=\"c1\"><Process><References><FilePath>" + cloud + "</FilePath></References></Process><Export unit=\"millimeter\"/></Element>"
-                    + "<Element type=\"cloudexport\" uuid=\"c2\"><Process><References><FilePath>" + Data(host, "scan.xyz", "cloud") + "</FilePath></References></Process><Export unit=\"meter\"/></Element>");
-                host.WaitFor("Received c2");
+                Receive(host, new SettingInfo(), "<Element type=\"cloudexport\" uuid=\"c1\"><Process><References><FilePath>" + cloud + "</FilePath></References></Process><Export unit=\"millimeter\"/></Element>"
+                    + "<Element type=\"cloudexport\" uuid=\"c2\"><Process><References><FilePath>" + Data(host, "scan.xyz", "cloud") + "</FilePath></References></Process><Export unit=\"meter\"/></Element>", "c2");
                 host.Send("BROWSER_INSERT", "c1");
                 host.WaitFor("> (PC:LoadPCloud \"" + cloud + "\" \"L\" \"BricsCAD\")");
                 host.Send("BROWSER_INSERT", "c2");
@@ -145,9 +130,10 @@ namespace Tests
         [Fact]
         public void VectorizerGroupLinesOnTheirOwnLayer()
         {
-            using (HostSession host = Received(new SettingInfo(), "<Element type=\"vectorizergroup\" uuid=\"v1\" name=\"Group1\"><Geometry><Point3d id=\"1\">0 0 0</Point3d><Point3d id=\"2\">1 0 0</Point3d><Point3d id=\"3\">1 1 0</Point3d>"
-                + "<Group><Line pref1=\"1\" pref2=\"2\"/><Line pref1=\"2\" pref2=\"3\"/></Group></Geometry></Element>"))
+            using (HostSession host = new HostSession())
             {
+                Receive(host, new SettingInfo(), "<Element type=\"vectorizergroup\" uuid=\"v1\" name=\"Group1\"><Geometry><Point3d id=\"1\">0 0 0</Point3d><Point3d id=\"2\">1 0 0</Point3d><Point3d id=\"3\">1 1 0</Point3d>"
+                    + "<Group><Line pref1=\"1\" pref2=\"2\"/><Line pref1=\"2\" pref2=\"3\"/></Group></Geometry></Element>", "v1");
                 host.Send("BROWSER_INSERT", "v1");
                 string list = List(host);
                 Assert.Contains("Group1 color=aci(0)", list);
@@ -168,11 +154,8 @@ namespace Tests
             using (HostSession host = new HostSession())
             {
                 string image = Data(host, "merged.png");
-                host.WriteSettings(new SettingInfo { InterfacePath = host.InterfaceFile });
-                host.Start(browser: true);
-                host.Write("<Element type=\"merger\" uuid=\"m1\"><Geometry><Shape><Point3d u=\"0\" v=\"0\"/><Point3d u=\"2\" v=\"0\"/><Point3d u=\"2\" v=\"1\"/><Point3d u=\"0\" v=\"1\"/></Shape></Geometry>"
-                    + "<Process><References><FilePath>" + image + "</FilePath></References></Process></Element><Element type=\"pdf\" uuid=\"x1\"/>");
-                host.WaitFor("Received x1");
+                Receive(host, new SettingInfo(), "<Element type=\"merger\" uuid=\"m1\"><Geometry><Shape><Point3d u=\"0\" v=\"0\"/><Point3d u=\"2\" v=\"0\"/><Point3d u=\"2\" v=\"1\"/><Point3d u=\"0\" v=\"1\"/></Shape></Geometry>"
+                    + "<Process><References><FilePath>" + image + "</FilePath></References></Process></Element><Element type=\"pdf\" uuid=\"x1\"/>", "x1");
                 host.Send("BROWSER_INSERT", "m1");
                 Assert.Contains("IMAGE layer=0 color=bylayer name=merged.png def=(12) at (0,0,0) u=(2000,0,0) v=(0,1000,0)", List(host));
                 host.Send("BROWSER_DELETE", "m1");

@@ -20,8 +20,7 @@ namespace TELRINEX
 
 		public static bool Valid(bool force)
 		{
-			license = null;
-			IsValid = false;
+			Drop();
 			foreach (LicenseInfo candidate in new LicenseInfo[] { new DongleLicense(), new GarviTorLicense() })
 			{
 				if (Check(candidate, force))
@@ -36,7 +35,6 @@ namespace TELRINEX
 					return Raise(false);
 				}
 			}
-			EvalLicense.Stop();
 			license = new EvalLicense();
 			bool valid = Check(license, force);
 			ErrorCode = valid ? ErrorCode.NOT_FOUND_LICENSE : ErrorCode.EVALUATION_EXPIRED;
@@ -48,15 +46,22 @@ namespace TELRINEX
 			return Valid(true);
 		}
 
-		/// <summary>
-		/// Stops the evaluation countdown, which saves the time left, and drops the licence.
-		/// </summary>
 		public static bool DeActive()
 		{
-			EvalLicense.Stop();
-			license = null;
+			Drop();
 			Raise(false);
 			return true;
+		}
+
+		/// <summary>
+		/// Stops the countdown, which saves the time left, and drops the licence. A dropped
+		/// evaluation licence is not finalized, as its finalizer would stop a later countdown.
+		/// </summary>
+		private static void Drop()
+		{
+			EvalLicense.Stop();
+			if (license is EvalLicense) GC.SuppressFinalize(license);
+			license = null;
 		}
 
 		private static bool Check(LicenseInfo candidate, bool force)
