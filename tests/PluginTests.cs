@@ -23,6 +23,8 @@ namespace Tests
                 Assert.Contains("RibbonButton ObleRa_ACTIVATE 'Activate' enabled=True", ribbon);
                 Assert.DoesNotContain("(missing)", ribbon);
                 Assert.Contains("No interface file is set, the listener is not started", host.Log);
+                host.Send("SETVAR COLORTHEME 0", "ObleRa_ACTIVATE");
+                Assert.Contains("RibbonButton ObleRa_DEACTIVATE 'Deactivate' enabled=True command=ObleRa_DEACTIVATE image=power_darkMode.png\n", host.Send("RIBBON").WaitFor("Panel ObleRa_ABOUT"));
             }
         }
 

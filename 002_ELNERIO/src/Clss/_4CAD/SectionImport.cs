@@ -25,9 +25,10 @@ namespace ELNERIO.Clss._4CAD
             string lower = (controls ? element.Geometry.Controls.Point3d[2] : element.Geometry.PY).Value.Split(' ')[2];
             string upper = (controls ? element.Geometry.Controls.Point3d[3] : element.Geometry.NY).Value.Split(' ')[2];
             // Only the third space-separated token (Z) of the left, right, lower and upper points
-            // (the first four control points after 3.3, PX, NX, PY and NY before) is compared. If left and right share a Z, and lower and upper share a Z, the element
-            // lies flat and counts as a layout, so the result is false. Any Z difference makes it
-            // a vertical section. For example, "0 0 5" and "10 0 5" with equal lower and upper Z
+            // (the first four control points after 3.3, PX, NX, PY and NY before) is compared. If
+            // left and right share a Z, and lower and upper share a Z, the element lies flat and
+            // counts as a layout, so the result is false. Any Z difference makes it a vertical
+            // section. For example, "0 0 5" and "10 0 5" with equal lower and upper Z
             // gives false.
             return !(left == right && lower == upper);
         }
