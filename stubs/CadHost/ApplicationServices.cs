@@ -26,8 +26,6 @@ namespace Bricscad.ApplicationServices
 
         public Editor Editor { get; }
 
-        public string Name => Database.Filename;
-
         public DocumentLock LockDocument() => new DocumentLock();
 
         /// <summary>
@@ -50,8 +48,6 @@ namespace Bricscad.ApplicationServices
         public Document MdiActiveDocument { get; internal set; }
 
         public event DocumentCollectionEventHandler DocumentCreated;
-
-        internal void Created(Document document) => DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
     }
 
     public static class Application

@@ -142,7 +142,6 @@ namespace Teigha.DatabaseServices
         public void Erase()
         {
             IsErased = true;
-            Database?.Erased(this);
         }
 
         public void UpgradeOpen() { }
@@ -175,8 +174,6 @@ namespace Teigha.DatabaseServices
         public Point3d StartPoint { get; set; }
 
         public Point3d EndPoint { get; set; }
-
-        public double Length => StartPoint.DistanceTo(EndPoint);
 
         internal override string Describe() => StartPoint + " " + EndPoint;
     }
@@ -623,8 +620,6 @@ namespace Teigha.DatabaseServices
         }
 
         internal void Appended(Entity entity) => ObjectAppended?.Invoke(this, new ObjectEventArgs(entity));
-
-        internal void Erased(DBObject dbObject) { }
 
         /// <summary>
         /// Leaves in the collection the objects that nothing references; here all of them.

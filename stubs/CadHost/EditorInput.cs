@@ -115,11 +115,7 @@ namespace Bricscad.EditorInput
 
         public ObjectId ActiveViewportId => database.ActiveViewportId;
 
-        internal string CurrentView { get; private set; }
-
         public void WriteMessage(string message) => Host.Print(message);
-
-        public void WriteMessage(string format, params object[] args) => Host.Print(string.Format(format, args));
 
         public PromptResult GetString(PromptStringOptions options)
         {
@@ -178,11 +174,7 @@ namespace Bricscad.EditorInput
 
         public void SetImpliedSelection(ObjectId[] ids) { }
 
-        public void SetCurrentView(ViewTableRecord view)
-        {
-            CurrentView = view.Name;
-            Host.Print("\nView " + view.Name + " is current\n");
-        }
+        public void SetCurrentView(ViewTableRecord view) => Host.Print("\nView " + view.Name + " is current\n");
 
         public void UpdateTiledViewportsFromDatabase() { }
 

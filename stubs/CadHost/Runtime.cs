@@ -42,8 +42,6 @@ namespace Teigha.Runtime
         public static RXClass GetClass(Type type) => new RXClass(type);
 
         public bool IsDerivedFrom(RXClass other) => other.Type.IsAssignableFrom(Type);
-
-        public string Name => Type.Name;
     }
 
     public class Exception : System.Exception
