@@ -58,6 +58,8 @@ namespace Tests
             try
             {
                 InterfaceListener.Start();
+                File.WriteAllText(file, "<LSE version=\"3.4\"><Element type=");
+                Thread.Sleep(700);
                 File.WriteAllText(file, "<LSE version=\"3.4\"><Element type=\"point\" uuid=\"p1\"><Geometry><Point3d>1.5 2 0.75</Point3d></Geometry></Element></LSE>");
                 Until(() => picks.Count > 0);
                 Thread.Sleep(1000);

@@ -19,7 +19,7 @@ namespace Tests
                 host.WaitFor("> 1500,2000,750");
                 host.Send("SETVAR INSUNITS 6");
                 host.Sync();
-                host.Pick("1.5 2 0.75");
+                host.Pick("X=1.5 Y=2 Z=0.75");
                 host.WaitFor("> 1.5,2,0.75");
                 host.Send("ObleRa_CONNECT_OBLERA");
                 host.WaitFor("Oblera Disconnected");
