@@ -47,7 +47,7 @@ namespace Tests
 
         public void WriteSettings(SettingInfo settings)
         {
-            File.WriteAllText(Path.Combine(DataFolder, "Settings.xml"), Serializer.Serialize(settings));
+            Serializer.WriteFile(Path.Combine(DataFolder, "Settings.xml"), settings);
         }
 
         /// <summary>

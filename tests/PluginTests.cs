@@ -43,7 +43,7 @@ namespace Tests
                 host.WaitFor("txtPC4CADPath: " + host.InterfaceFile);
                 host.Send("");
                 host.Quit();
-                SettingInfo settings = Serializer.Deserialize<SettingInfo>(File.ReadAllText(Path.Combine(host.DataFolder, "Settings.xml")));
+                SettingInfo settings = Serializer.ReadFile<SettingInfo>(Path.Combine(host.DataFolder, "Settings.xml"));
                 Assert.Equal("Deutsch", settings.Language);
                 Assert.Equal(host.InterfaceFile, settings.InterfacePath);
                 Assert.Contains("/PC_Tools/PC_Tools_DE.lsp", File.ReadAllText(Path.Combine(host.App, "Load.lsp")));

@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using TELRINEX.Common.Logs;
 
 namespace TELRINEX.Common.Clss
 {
@@ -16,22 +14,12 @@ namespace TELRINEX.Common.Clss
 		/// </summary>
 		public static SettingInfo ReadSettings()
 		{
-			string file = getSettingsFile();
-			if (!File.Exists(file)) return null;
-			try
-			{
-				return Serializer.Deserialize<SettingInfo>(File.ReadAllText(file));
-			}
-			catch (Exception e)
-			{
-				Log.WriteAsync(e);
-				return null;
-			}
+			return Serializer.ReadFile<SettingInfo>(getSettingsFile());
 		}
 
 		public static void WriteSettings(SettingInfo settings)
 		{
-			File.WriteAllText(getSettingsFile(), Serializer.Serialize(settings));
+			Serializer.WriteFile(getSettingsFile(), settings);
 		}
 	}
 }

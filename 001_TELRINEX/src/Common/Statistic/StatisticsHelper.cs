@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using TELRINEX.Common.Clss;
-using TELRINEX.Common.Logs;
 
 namespace TELRINEX.Common.Statistic
 {
@@ -17,21 +15,12 @@ namespace TELRINEX.Common.Statistic
 		/// </summary>
 		public static Statistics Statistics()
 		{
-			string file = getStatisticsFile();
-			try
-			{
-				if (File.Exists(file)) return Serializer.Deserialize<Statistics>(File.ReadAllText(file));
-			}
-			catch (Exception e)
-			{
-				Log.WriteAsync(e);
-			}
-			return new Statistics();
+			return Serializer.ReadFile<Statistics>(getStatisticsFile()) ?? new Statistics();
 		}
 
 		public static void Save(Statistics statistics)
 		{
-			File.WriteAllText(getStatisticsFile(), Serializer.Serialize(statistics));
+			Serializer.WriteFile(getStatisticsFile(), statistics);
 		}
 	}
 }
