@@ -101,7 +101,11 @@ namespace Tests
                 host.WaitForLog("MARKER#");
                 host.Pick("4 5 6");
                 host.WaitForLog("MARKER#", 2);
-                host.Send("", "BOX", "0,0", "1,1", "1", "LIST");
+                host.Send("");
+                host.Sync();
+                host.Pick("7 8 9");
+                host.WaitFor("> 7000,8000,9000");
+                host.Send("BOX", "0,0", "1,1", "1", "LIST");
                 string list = host.WaitFor("(end of list)");
                 MatchCollection markers = Regex.Matches(list, @"(\w+) POINT layer=0 color=bylayer \((1000,2000,3000|4000,5000,6000)\)");
                 Assert.Equal(2, markers.Count);

@@ -122,6 +122,7 @@ namespace TELRINEX.Common.Interface
 		private static void Raise(Delegate handler, params object[] args)
 		{
 			if (handler == null) return;
+			if (SynchronizingObject is System.Windows.Forms.Control control && !control.IsHandleCreated) SynchronizingObject = null;
 			if (SynchronizingObject != null && SynchronizingObject.InvokeRequired)
 				SynchronizingObject.Invoke(handler, args);
 			else
