@@ -62,7 +62,7 @@ namespace Tests
                 host.Send("BROWSER_INSERT", "s1");
                 host.WaitFor("View Section1_View restored");
                 Assert.Equal(2, Regex.Matches(List(host), " IMAGE ").Count);
-                host.Send("BROWSER_DELETE", "s1");
+                host.Send("BROWSER_IMAGE_COPIED", "BROWSER_DELETE", "s1");
                 list = List(host);
                 Assert.DoesNotContain(" IMAGE ", list);
                 Assert.DoesNotContain("SECTION", list);
@@ -107,6 +107,17 @@ namespace Tests
                 list = List(host);
                 Assert.DoesNotContain("INSERT", list);
                 Assert.DoesNotContain("xref", list);
+                string older = Data(host, "Section3.lse", "<LSE version=\"3.3\"><Layer>" + TILES + "</Layer></LSE>");
+                Data(host, "Section3_layout.dwg", "drawing");
+                host.Write("<Element type=\"section\" uuid=\"s3\" name=\"Section3\"><Geometry><PX>0 0 0</PX><NX>10 0 0</NX><PY>5 0 -1</PY><NY>5 0 4</NY><PZ>5 -1 0</PZ><NZ>5 1 0</NZ></Geometry>"
+                    + "<Process><FilePath>" + older + "</FilePath></Process></Element>", "3.3");
+                host.WaitFor("Received s3");
+                host.Send("BROWSER_INSERT", "s3");
+                Assert.Contains("Section3 origin=(0,0,0) x=(5,0,0) y=(0,0,3)", List(host));
+                host.Send("BROWSER_DELETE", "s3");
+                list = List(host);
+                Assert.DoesNotContain("xref", list);
+                Assert.DoesNotContain("Document locked", list);
             }
         }
 
@@ -117,11 +128,14 @@ namespace Tests
             {
                 string cloud = Data(host, "scan.e57", "cloud");
                 Receive(host, new SettingInfo(), "<Element type=\"cloudexport\" uuid=\"c1\"><Process><References><FilePath>" + cloud + "</FilePath></References></Process><Export unit=\"millimeter\"/></Element>"
-                    + "<Element type=\"cloudexport\" uuid=\"c2\"><Process><References><FilePath>" + Data(host, "scan.xyz", "cloud") + "</FilePath></References></Process><Export unit=\"meter\"/></Element>", "c2");
+                    + "<Element type=\"cloudexport\" uuid=\"c2\"><Process><References><FilePath>" + Data(host, "scan.xyz", "cloud") + "</FilePath></References></Process><Export unit=\"meter\"/></Element>"
+                    + "<Element type=\"cloudexport\" uuid=\"c3\"><Process><References><FilePath>C:\\scans\\site.las</FilePath></References></Process><Export unit=\"yard\"/></Element>", "c3");
                 host.Send("BROWSER_INSERT", "c1");
                 host.WaitFor("> (PC:LoadPCloud \"" + cloud + "\" \"L\" \"BricsCAD\")");
                 host.Send("BROWSER_INSERT", "c2");
                 host.WaitFor("Point Cloud Type not supported: xyz");
+                host.Send("BROWSER_INSERT", "c3");
+                host.WaitFor("> (PC:LoadPCloud \"C:\\\\scans\\\\site.las\" \"Y\" \"BricsCAD\")");
                 host.Send("BROWSER_CLOUD_ATTACHED", "BROWSER_DELETE", "c1");
                 Assert.Contains("ACAD_POINTCLOUD_EX_DICT 11 DBDictionary \n  ACAD_VISUALSTYLE", List(host));
             }
@@ -132,19 +146,25 @@ namespace Tests
         {
             using (HostSession host = new HostSession())
             {
-                Receive(host, new SettingInfo(), "<Element type=\"vectorizergroup\" uuid=\"v1\" name=\"Group1\"><Geometry><Point3d id=\"1\">0 0 0</Point3d><Point3d id=\"2\">1 0 0</Point3d><Point3d id=\"3\">1 1 0</Point3d>"
-                    + "<Group><Line pref1=\"1\" pref2=\"2\"/><Line pref1=\"2\" pref2=\"3\"/></Group></Geometry></Element>", "v1");
+                string geometry = "<Geometry><Point3d id=\"1\">0 0 0</Point3d><Point3d id=\"2\">1 0 0</Point3d><Point3d id=\"3\">1 1 0</Point3d>"
+                    + "<Group><Line pref1=\"1\" pref2=\"2\"/><Line pref1=\"2\" pref2=\"3\"/></Group></Geometry></Element>";
+                Receive(host, new SettingInfo(), "<Element type=\"vectorizergroup\" uuid=\"v1\" name=\"Group1\">" + geometry + "<Element type=\"vectorizergroup\" uuid=\"v2\" name=\"Group2\">" + geometry
+                    + "<Element type=\"vectorizergroup\" uuid=\"v3\" name=\"Group/3\">" + geometry, "v3");
                 host.Send("BROWSER_INSERT", "v1");
                 string list = List(host);
-                Assert.Contains("Group1 color=aci(0)", list);
+                Assert.Contains("Group1 color=aci(1)", list);
                 Assert.Contains("Vectorizer", list);
                 Assert.Contains("LINE layer=Group1 color=rgb(0,0,255) (0,0,0) (1000,0,0) xdata=(1001,Vectorizer)(1000,v1)", list);
                 Assert.Contains("LINE layer=Group1 color=rgb(0,0,255) (1000,0,0) (1000,1000,0) xdata=(1001,Vectorizer)(1000,v1)", list);
                 Assert.Contains("Current layer: Group1", list);
-                host.Send("BROWSER_DELETE", "v1");
+                host.Send("BROWSER_INSERT", "v2", "BROWSER_INSERT", "v3", "BROWSER_INSERT", "v1", "BROWSER_DELETE", "v1");
+                host.WaitFor("Layer 'Group1' have been deleted.");
                 list = List(host);
                 Assert.DoesNotContain("Group1", list);
-                Assert.DoesNotContain("LINE", list);
+                Assert.DoesNotContain("(1000,v1)", list);
+                Assert.DoesNotContain("(1000,v3)", list);
+                Assert.Equal(2, Regex.Matches(list, @"LINE layer=Group2 .*\(1000,v2\)").Count);
+                Assert.DoesNotContain("Document locked", list);
             }
         }
 

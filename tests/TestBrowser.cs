@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Linq;
 using Bricscad.ApplicationServices;
 using ELNERIO.Clss._4CAD;
 using TELRINEX;
@@ -55,6 +56,20 @@ namespace Tests
             DBDictionary clouds = new DBDictionary();
             named.SetAt("ACAD_POINTCLOUD_EX_DICT", clouds);
             clouds.SetAt("scan", new DBDictionary());
+        }
+
+        /// <summary>
+        /// Stands for the user copying the first image in the drawing: a second image of the same
+        /// definition.
+        /// </summary>
+        [CommandMethod("BROWSER_IMAGE_COPIED")]
+        public static void ImageCopied()
+        {
+            Database database = Application.DocumentManager.MdiActiveDocument.Database;
+            Transaction transaction = database.TransactionManager.StartTransaction();
+            BlockTableRecord space = (BlockTableRecord)transaction.GetObject(database.CurrentSpaceId, OpenMode.ForWrite);
+            RasterImage image = space.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<RasterImage>().First();
+            space.AppendEntity(new RasterImage { ImageDefId = image.ImageDefId, Orientation = image.Orientation, Name = image.Name });
         }
     }
 }

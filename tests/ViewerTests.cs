@@ -76,6 +76,12 @@ namespace Tests
                 host.WaitFor("-MTEXT ended");
                 host.Send("BOX");
                 host.WaitFor("BOX: first corner");
+                host.Pick("9 9 9");
+                host.WaitFor("BOX input: 9000,9000");
+                host.Send("");
+                host.WaitFor("BOX ended");
+                host.Send("BOX");
+                host.WaitFor("BOX: first corner");
                 host.Pick("0 0 0");
                 host.WaitFor("BOX input: 0,0");
                 host.Pick("1 2 0");
@@ -176,7 +182,7 @@ namespace Tests
         {
             using (HostSession host = HostSession.Connected())
             {
-                host.Send("SETVAR PSOLWIDTH 200", "ObleRa_CREATE_WALL");
+                host.Send("SETVAR PSOLWIDTH 200", "SETVAR PSOLHEIGHT 2500", "ObleRa_CREATE_WALL");
                 host.WaitFor("[dialog] WallCreation 'Walls'");
                 host.Pick("1 1 0");
                 host.Pick("4 5 0");
@@ -186,7 +192,7 @@ namespace Tests
                 string wall = host.WaitFor("POLYSOLID ended");
                 Assert.Contains("POLYSOLID input: w\n", wall);
                 Assert.Contains("POLYSOLID input: 200\n", wall);
-                Assert.Contains("POLYSOLID input: 80\n", wall);
+                Assert.Contains("POLYSOLID input: 2500\n", wall);
                 Assert.Contains("POLYSOLID input: 1000,1000,0\n", wall);
                 Assert.Contains("POLYSOLID input: 4000,5000,0\n", wall);
             }

@@ -131,7 +131,7 @@ namespace ELNERIO
 				{
 					RibbonButton ribbonButton4 = new RibbonButton
 					{
-						Text = (command.Contains("PC_") ? command.Remove(0, 3) : command),
+						Text = (command.StartsWith("PC_") ? command.Remove(0, 3) : command),
 						ToolTip = command,
 						Id = command,
 						CommandParameter = command,

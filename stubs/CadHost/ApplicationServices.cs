@@ -9,10 +9,34 @@ using Teigha.DatabaseServices;
 
 namespace Bricscad.ApplicationServices
 {
+    /// <summary>
+    /// Holds the document locked until it is disposed.
+    /// </summary>
     public class DocumentLock : IDisposable
     {
-        public void Dispose() { }
+        private Document document;
+
+        internal DocumentLock(Document document)
+        {
+            this.document = document;
+            document.Locks++;
+        }
+
+        public void Dispose()
+        {
+            if (document != null) document.Locks--;
+            document = null;
+        }
     }
+
+    public class CommandEventArgs : EventArgs
+    {
+        public CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+
+        public string GlobalCommandName { get; }
+    }
+
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
 
     public class Document
     {
@@ -26,7 +50,16 @@ namespace Bricscad.ApplicationServices
 
         public Editor Editor { get; }
 
-        public DocumentLock LockDocument() => new DocumentLock();
+        /// <summary>
+        /// The locks not yet disposed; LIST tells of them.
+        /// </summary>
+        internal int Locks { get; set; }
+
+        public DocumentLock LockDocument() => new DocumentLock(this);
+
+        public event CommandEventHandler CommandWillStart;
+
+        internal void StartCommand(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
 
         /// <summary>
         /// Queues the text as input; it runs once the current command has returned.

@@ -148,7 +148,12 @@ namespace Teigha.DatabaseServices
 
         public void DowngradeOpen() { }
 
-        public void Dispose() { }
+        /// <summary>
+        /// True once an object that is not in a drawing has been disposed, which deletes it.
+        /// </summary>
+        internal bool IsDeleted { get; private set; }
+
+        public void Dispose() { IsDeleted = ObjectId.IsNull; }
 
         /// <summary>
         /// What LIST prints of the object, after its handle and type.
@@ -339,7 +344,7 @@ namespace Teigha.DatabaseServices
 
         public Region(Plane plane) { this.plane = plane; }
 
-        public override Plane GetPlane() => plane;
+        public override Plane GetPlane() => IsDeleted ? throw new ObjectDisposedException(nameof(Region)) : plane;
     }
 
     public class DBDictionaryEntry
@@ -383,7 +388,17 @@ namespace Teigha.DatabaseServices
 
     public abstract class SymbolTableRecord : DBObject
     {
-        public string Name { get; set; }
+        private string name;
+
+        /// <summary>
+        /// A name with a character that symbol names may not hold is refused; "*" begins the
+        /// host's own names.
+        /// </summary>
+        public string Name
+        {
+            get => name;
+            set => name = value.TrimStart('*').IndexOfAny("<>/\\\":;?*|,=`".ToCharArray()) < 0 ? value : throw new Teigha.Runtime.Exception("eInvalidInput: " + value);
+        }
     }
 
     public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>

@@ -49,9 +49,6 @@ namespace ELNERIO.Clss
                                 {
                                     img.UpgradeOpen();
                                     img.Erase();
-                                    // Only the first reference to each definition is erased; any
-                                    // other references keep pointing at the erased definition.
-                                    break;
                                 }
                             }
                         }

@@ -371,13 +371,11 @@ namespace ELNERIO.Clss
                     FullSubentityPath fullPath = new FullSubentityPath(new ObjectId[] { solid.ObjectId }, subentId);
 
                     // The face entity is created from the solid and is not added to the database;
-                    // the using block disposes it before the caller receives it.
-                    using (Entity ent = solid.GetSubentity(fullPath))
-                    {
-                        trans.Commit();
+                    // the caller receives it undisposed.
+                    Entity ent = solid.GetSubentity(fullPath);
+                    trans.Commit();
 
-                        return ent;
-                    }
+                    return ent;
                 }
 
             }

@@ -47,7 +47,7 @@ namespace ELNERIO.Command
         static Vector3d _vector3D;
         /// <summary>
         /// Counts picks made during BOX: two corner picks, then the height pick, after which it
-        /// resets to zero.
+        /// resets to zero; it also resets when a BOX starts.
         /// </summary>
         static uint count = 0;
 
@@ -69,6 +69,7 @@ namespace ELNERIO.Command
             if (_CONNECTED)
             {
                 InterfaceListener.OnPointPicked -= InterfaceListener_OnPointPicked;
+                Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument.CommandWillStart -= Document_CommandWillStart;
                 _CONNECTED = false;
                 BCADCommandUtil.WriteMessage("\r\nOblera Disconnected" + "\r\n");
                 Buttons.SetConnectStatus(_CONNECTED);
@@ -83,6 +84,8 @@ namespace ELNERIO.Command
                 // after repeated connects.
                 InterfaceListener.OnPointPicked -= InterfaceListener_OnPointPicked;
                 InterfaceListener.OnPointPicked += InterfaceListener_OnPointPicked;
+                Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument.CommandWillStart -= Document_CommandWillStart;
+                Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument.CommandWillStart += Document_CommandWillStart;
                 _CONNECTED = true;
                 BCADCommandUtil.WriteMessage("\r\nOblera Connected" + "\r\n");
                 Buttons.SetConnectStatus(_CONNECTED);
@@ -418,10 +421,14 @@ namespace ELNERIO.Command
             return handled;
         }
 
+        static void Document_CommandWillStart(object sender, CommandEventArgs e)
+        {
+            // A BOX cancelled midway leaves picks counted; the next BOX starts at its first corner.
+            if (e.GlobalCommandName == "BOX") count = 0;
+        }
+
         static void BoxFunction(Vector3d vPoint)
         {
-            // The counter is static and only reset after the third pick, so a BOX cancelled midway
-            // shifts later BOX input.
             count++;
             if (count == 1)
             {

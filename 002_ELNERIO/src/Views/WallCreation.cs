@@ -57,8 +57,8 @@ namespace ELNERIO.Views
         private System.Windows.Forms.Button btnBottom;
 
         /// <summary>
-        /// Captured when the form is created; the ObjectAppended handler detaches from this
-        /// database, while CreateWalls attaches to the active document's database.
+        /// Captured when the form is created; picks are scaled to its units. The ObjectAppended
+        /// handler detaches from the database that raised it, which CreateWalls attached to.
         /// </summary>
         private Database database = HostApplicationServices.WorkingDatabase;
         /// <summary>
@@ -97,7 +97,7 @@ namespace ELNERIO.Views
             tbCommandString.Text = PCResources.Resx.GetString("WALL.PC_FIRST_POINT");
 
             // The current POLYSOLID height and width become the defaults; a value above the
-            // control's Maximum of 1000 throws when assigned.
+            // control's Maximum of 100000 throws when assigned.
             numHeight.Value = Decimal.Parse(BricscadApp.GetSystemVariable("PSOLHEIGHT").ToString());
             numWidth.Value = Decimal.Parse(BricscadApp.GetSystemVariable("PSOLWIDTH").ToString());
 
@@ -227,7 +227,7 @@ namespace ELNERIO.Views
 
         private void Database_ObjectAppended(object sender, ObjectEventArgs e)
         {
-            database.ObjectAppended -= Database_ObjectAppended;
+            ((Database)sender).ObjectAppended -= Database_ObjectAppended;
         }
 
         private void WndWallCreation_FormClosing(object sender, FormClosingEventArgs e)
@@ -256,6 +256,7 @@ namespace ELNERIO.Views
             {
                 components.Dispose();
             }
+            if (disposing) pbPreview.Image?.Dispose();
             base.Dispose(disposing);
         }
 
@@ -316,6 +317,7 @@ namespace ELNERIO.Views
             this.btnOpenAndFinish.TabIndex = 18;
             this.btnOpenAndFinish.Text = "btnOpenAndFinish";
             this.btnOpenAndFinish.UseVisualStyleBackColor = true;
+            this.btnOpenAndFinish.Click += new System.EventHandler(this.btnFinish_Click);
             // 
             // numWallOffset
             // 
@@ -393,7 +395,7 @@ namespace ELNERIO.Views
             this.numWidth.Increment = new decimal(new int[] { 1, 0, 0, 65536 });
             this.numWidth.Location = new System.Drawing.Point(523, 587);
             this.numWidth.Margin = new System.Windows.Forms.Padding(8, 7, 8, 7);
-            this.numWidth.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
+            this.numWidth.Maximum = new decimal(new int[] { 100000, 0, 0, 0 });
             this.numWidth.Name = "numWidth";
             this.numWidth.Size = new System.Drawing.Size(224, 38);
             this.numWidth.TabIndex = 7;
@@ -404,7 +406,7 @@ namespace ELNERIO.Views
             this.numHeight.Increment = new decimal(new int[] { 1, 0, 0, 65536 });
             this.numHeight.Location = new System.Drawing.Point(130, 587);
             this.numHeight.Margin = new System.Windows.Forms.Padding(8, 7, 8, 7);
-            this.numHeight.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
+            this.numHeight.Maximum = new decimal(new int[] { 100000, 0, 0, 0 });
             this.numHeight.Name = "numHeight";
             this.numHeight.Size = new System.Drawing.Size(224, 38);
             this.numHeight.TabIndex = 7;

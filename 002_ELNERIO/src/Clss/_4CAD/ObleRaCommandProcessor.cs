@@ -105,7 +105,7 @@ namespace ELNERIO.Clss._4CAD
                 {
 
                     // Execute Insert Point Cloud command
-                    string insertCMD = @"(PC:LoadPCloud """ + file.Replace("\"", "\\\"") + @""" """ + unit + @""" ""BricsCAD"") ";
+                    string insertCMD = @"(PC:LoadPCloud """ + file.Replace("\\", "\\\\").Replace("\"", "\\\"") + @""" """ + unit + @""" ""BricsCAD"") ";
                     BCADCommandUtil.SendCommand(insertCMD, "");
                     UtilsBricsCAD.BringViewForward();
                 }
@@ -124,7 +124,7 @@ namespace ELNERIO.Clss._4CAD
         private static string GetCADUnit(string unit)
         {
             // Maps cloud units to single-letter unit codes for the load command; both foot kinds
-            // map to "F", and any unlisted unit gives "Y".
+            // map to "F", and yard and any unlisted unit give "Y".
             switch (unit)
             {
                 case "meter": { unit = "E"; } break;
@@ -133,7 +133,7 @@ namespace ELNERIO.Clss._4CAD
                 case "inch": { unit = "I"; } break;
                 case "ft": { unit = "F"; } break;
                 case "usft": { unit = "F"; } break;
-                case "yard": { unit = "E"; } break;
+                case "yard": { unit = "Y"; } break;
                 default: { unit = "Y"; } break;
             }
             return unit;
@@ -148,7 +148,7 @@ namespace ELNERIO.Clss._4CAD
             // List of supported extion
             string supportedTypes = "E57, LAS, PTS, PTX, RCP, RCS, BPT";
             // If extension equals to one supportes return true
-            if (supportedTypes.Contains(type.ToUpper()))
+            if (supportedTypes.Split(new[] { ", " }, StringSplitOptions.None).Contains(type.ToUpper()))
                 return true;
             else
             {

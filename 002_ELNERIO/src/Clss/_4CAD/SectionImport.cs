@@ -66,10 +66,12 @@ namespace ELNERIO.Clss._4CAD
             var pFilePath = Path.GetFullPath(InterfaceListener.LSE_VERSION > 3.3m ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value);
             var pFileDir = Path.GetDirectoryName(pFilePath);
             var pFileName = Path.GetFileNameWithoutExtension(pFilePath);
+            //綁image轉成剖面
+            isSection = GetType(element);
             if (FrmSettings.ImpAsDwg)
             {
                 var doc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
-                doc.LockDocument();
+                using var docLock = doc.LockDocument();
                 var db = doc.Database;
                 // pFileDir is reused as the full path of the companion "<name>_layout.dwg" next to
                 // the source file. DettachDWG looks for the same "_layout" name.
@@ -94,8 +96,6 @@ namespace ELNERIO.Clss._4CAD
             }
             else
             {
-                //綁image轉成剖面
-                isSection = GetType(element);
                 var db = HostApplicationServices.WorkingDatabase;
                 var viewName = element.name + "_View";
                 // If a view with this name already exists, it is made current and the method
@@ -171,8 +171,6 @@ namespace ELNERIO.Clss._4CAD
                     UtilsBricsCAD.CreateNamedView(record, true);
                 }
             }
-            // In the drawing branch isSection is not recomputed, so it keeps the value from the
-            // most recent image import in this session. It starts as false.
             if (GetSettingBuildUCS())
             {
                 if (isSection)
@@ -561,7 +559,7 @@ namespace ELNERIO.Clss._4CAD
         internal static void DettachDWG(LSEElement element)
         {
             var doc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
-            doc.LockDocument();
+            using var docLock = doc.LockDocument();
             var db = doc.Database;
             using (Transaction tran = db.TransactionManager.StartTransaction())
             {
@@ -581,7 +579,7 @@ namespace ELNERIO.Clss._4CAD
                         as BlockTableRecord;
                         // The name matched is the source file name plus "_layout", as used when
                         // attaching. Only the first match is detached.
-                        string DWGName = Path.GetFileNameWithoutExtension(element.Process.References.FilePath[0].Value) + "_layout";
+                        string DWGName = Path.GetFileNameWithoutExtension(InterfaceListener.LSE_VERSION > 3.3m ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value) + "_layout";
                         string XrefName = Path.GetFileNameWithoutExtension(Node.Database.Filename);
                         if (XrefName == DWGName)
                         {

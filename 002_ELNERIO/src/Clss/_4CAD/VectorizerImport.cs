@@ -19,14 +19,14 @@ namespace ELNERIO.Clss._4CAD
     {
         /// <summary>
         /// Shared across all imports and bumped once per created layer, so each new layer gets the
-        /// next color index.
+        /// next color index, from 1 to 255 and round again.
         /// </summary>
         static short _colorIndex;
         internal static void Import(LSEElement element)
         {
-            // The new layer becomes the current layer, so the lines created below land on it. If
-            // the layer already exists, the current layer is left as it was.
-            CreateLayer(element);
+            // The element's layer, new or existing, becomes the current layer, so the lines
+            // created below land on it. If the layer cannot be made, nothing is imported.
+            if (!CreateLayer(element)) return;
 
             LSEElementGeometryPoint3d[] points = element.Geometry.Point3d;
             LSEAnnotationElementGeometryGroupLine[] lines = element.Geometry.Group.Line;
@@ -60,15 +60,14 @@ namespace ELNERIO.Clss._4CAD
         internal static void Delete(LSEElement element)
         {
             Document document = Application.DocumentManager.MdiActiveDocument;
-            // The returned lock is never disposed, so the document stays locked after the method
-            // returns.
-            document.LockDocument();
+            // The lock is released when the method returns.
+            using DocumentLock documentLock = document.LockDocument();
 
             Database db = document.Database;
 
             // The layer is found by the element's name, the same name used when the layer was
-            // created. The status text returned is discarded.
-            LayerDelete(db, element.name);
+            // created. The status text returned is shown.
+            document.Editor.WriteMessage("\n" + LayerDelete(db, element.name));
         }
         internal static string LayerDelete(Database db, string layerName)
         {
@@ -140,14 +139,13 @@ namespace ELNERIO.Clss._4CAD
             }
         }
 
-        public static void CreateLayer(LSEElement element)
+        public static bool CreateLayer(LSEElement element)
         {
             try
             {
                 Document document = Application.DocumentManager.MdiActiveDocument;
-                // The returned lock is never disposed, so the document stays locked after the
-                // method returns.
-                document.LockDocument();
+                // The lock is released when the method returns.
+                using DocumentLock documentLock = document.LockDocument();
 
                 Database db = document.Database;
                 Editor ed = document.Editor;
@@ -162,14 +160,16 @@ namespace ELNERIO.Clss._4CAD
                     if (lt.Has(layerName))
                     {
                         ed.WriteMessage("\nA layer with this name already exists.");
-                        return;
+                        db.Clayer = lt[layerName];
+                        trans.Commit();
+                        return true;
                     }
 
                     LayerTableRecord ltr =
                         new LayerTableRecord
                         {
                             Name = layerName,
-                            Color = Color.FromColorIndex(ColorMethod.ByColor, _colorIndex++)
+                            Color = Color.FromColorIndex(ColorMethod.ByColor, (short)(_colorIndex++ % 255 + 1))
                         };
 
                     lt.UpgradeOpen();
@@ -180,10 +180,12 @@ namespace ELNERIO.Clss._4CAD
 
                     trans.Commit();
                 }
+                return true;
             }
             catch (Teigha.Runtime.Exception ex)
             {
                 Log.Write(ex.Message);
+                return false;
             }
         }
     }
