@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
-using System.Linq;
 using Bricscad.ApplicationServices;
+using ELNERIO.Clss;
 using ELNERIO.Clss._4CAD;
 using TELRINEX;
 using TELRINEX.Common.Interface;
@@ -68,7 +68,7 @@ namespace Tests
             Database database = Application.DocumentManager.MdiActiveDocument.Database;
             Transaction transaction = database.TransactionManager.StartTransaction();
             BlockTableRecord space = (BlockTableRecord)transaction.GetObject(database.CurrentSpaceId, OpenMode.ForWrite);
-            RasterImage image = space.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<RasterImage>().First();
+            RasterImage image = (RasterImage)transaction.GetObject(ImageUtil.GetAllImages()[0], OpenMode.ForRead);
             space.AppendEntity(new RasterImage { ImageDefId = image.ImageDefId, Orientation = image.Orientation, Name = image.Name });
         }
     }
