@@ -73,33 +73,33 @@ namespace ELNERIO
 				RibbonTab ribbonTab = new RibbonTab
 				{
 					Title = "ObleRa",
-					Id = "ObleRa"
+					Id = PC_TAB_ID
 				};
 				ribbon.Tabs.Add(ribbonTab);
-				RibbonButton ribbonButton = new RibbonButton
+				RibbonButton btnActivate = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnActiveLicense", ""),
 					ToolTip = PCResources.Resx.GetString("btnActiveToolTip", ""),
-					Id = "ObleRa_ACTIVATE",
-					CommandParameter = "ObleRa_ACTIVATE",
+					Id = ACTIVATE,
+					CommandParameter = ACTIVATE,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("power") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonButton ribbonButton2 = new RibbonButton
+				RibbonButton btnDeactivate = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnDeActiveLicense", ""),
 					ToolTip = PCResources.Resx.GetString("btnDeActiveToolTip", ""),
-					Id = "ObleRa_DEACTIVATE",
-					CommandParameter = "ObleRa_DEACTIVATE",
+					Id = DEACTIVATE,
+					CommandParameter = DEACTIVATE,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("power") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonButton ribbonButton3 = new RibbonButton
+				RibbonButton btnTransfer = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnObleRaTransfer", ""),
 					ToolTip = PCResources.Resx.GetString("btnObleRaTransferTooltip", ""),
-					Id = "ObleRa_TRANSFER",
-					CommandParameter = "ObleRa_TRANSFER",
+					Id = PCAB_TRANSFER_ID,
+					CommandParameter = TRANSFER,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("transfer") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
@@ -108,28 +108,28 @@ namespace ELNERIO
 				{
 					Text = PCResources.Resx.GetString("btnConnect_oblera", ""),
 					ToolTip = PCResources.Resx.GetString("btnConnect_obleraTooltip", ""),
-					Id = "ObleRa_CONNECT_OBLERA",
-					CommandParameter = "ObleRa_CONNECT_OBLERA",
+					Id = CONNECT,
+					CommandParameter = CONNECT,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("connect") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonPanelSource ribbonPanelSource = new RibbonPanelSource
+				RibbonPanelSource obleRaPanelSource = new RibbonPanelSource
 				{
 					Title = "ObleRa",
-					Id = "ObleRa_OBLERA"
+					Id = PCAB_PANEL_ID
 				};
-				ribbonPanelSource.Items.Add(ribbonButton);
-				ribbonPanelSource.Items.Add(btnConnect_oblera);
-				ribbonPanelSource.Items.Add(ribbonButton3);
-				RibbonPanelSource ribbonPanelSource2 = new RibbonPanelSource
+				obleRaPanelSource.Items.Add(btnActivate);
+				obleRaPanelSource.Items.Add(btnConnect_oblera);
+				obleRaPanelSource.Items.Add(btnTransfer);
+				RibbonPanelSource lispPanelSource = new RibbonPanelSource
 				{
 					Title = PCResources.Resx.GetString("Lisp_Commands", ""),
-					Id = "ObleRa_LSPCOMMANDS"
+					Id = ELNERIO_LISP_Commands
 				};
 				List<string> lispCommands = getLispCommands();
 				foreach (string command in lispCommands)
 				{
-					RibbonButton ribbonButton4 = new RibbonButton
+					RibbonButton btnLisp = new RibbonButton
 					{
 						Text = (command.StartsWith("PC_") ? command.Remove(0, 3) : command),
 						ToolTip = command,
@@ -145,11 +145,11 @@ namespace ELNERIO
 						string path = Path.Combine(DirName, "LISP\\Icons\\" + GetImageWithTheme(PCResources.Resx.GetString(command, "")) + ".png");
 						if (File.Exists(path))
 						{
-							ribbonButton4.ImagePath = path;
+							btnLisp.ImagePath = path;
 						}
 						else if (File.Exists(Path.Combine(DirName, "LISP\\Icons\\" + PCResources.Resx.GetString(command, "") + ".png")))
 						{
-							ribbonButton4.ImagePath = Path.Combine(DirName, "LISP\\Icons\\" + PCResources.Resx.GetString(command, "") + ".png");
+							btnLisp.ImagePath = Path.Combine(DirName, "LISP\\Icons\\" + PCResources.Resx.GetString(command, "") + ".png");
 						}
 						else
 						{
@@ -160,11 +160,11 @@ namespace ELNERIO
 					{
 						TELRINEX.Common.Logs.Log.WriteAsync(ex.GetType().Name + ex.Message);
 					}
-					ribbonPanelSource2.Items.Add(ribbonButton4);
+					lispPanelSource.Items.Add(btnLisp);
 				}
 				// ToggleList makes the split button show the last chosen item, either lock mode or
 				// fix mode.
-				RibbonSplitButton ribbonSplitButton = new RibbonSplitButton
+				RibbonSplitButton btnLockFixMode = new RibbonSplitButton
 				{
 					Text = PCResources.Resx.GetString("SplitButtonLockFixMode", ""),
 					ToolTip = PCResources.Resx.GetString("SplitButtonLockFixMode", ""),
@@ -174,160 +174,160 @@ namespace ELNERIO
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText,
 					Behavior = RibbonSplitButtonBehavior.ToggleList
 				};
-				RibbonButton ribbonButton5 = new RibbonButton
+				RibbonButton btnLockMode = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnLockMode", ""),
 					ToolTip = PCResources.Resx.GetString("btnLockModeToolTip", ""),
 					Id = "btnLockMode",
-					CommandParameter = "ObleRa_LOCK_MODE",
+					CommandParameter = LOCK_MODE,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("lockmode_locked") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonButton ribbonButton6 = new RibbonButton
+				RibbonButton btnFixMode = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnFixMode", ""),
 					ToolTip = PCResources.Resx.GetString("btnFixModeToolTip", ""),
 					Id = "btnFixMode",
-					CommandParameter = "ObleRa_FIX_MODE",
+					CommandParameter = FIX_MODE,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("fix_mode") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonSplitButton.Items.Add(ribbonButton5);
-				ribbonSplitButton.Items.Add(ribbonButton6);
-				RibbonToggleButton ribbonToggleButton = new RibbonToggleButton
+				btnLockFixMode.Items.Add(btnLockMode);
+				btnLockFixMode.Items.Add(btnFixMode);
+				RibbonToggleButton btnLockX = new RibbonToggleButton
 				{
 					Id = "LOCK_X",
-					CommandParameter = "ObleRa_LOCK_X",
+					CommandParameter = LOCK_X,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("lockx") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton.PropertyChanged += BtnLockX_PropertyChanged;
-				RibbonToggleButton ribbonToggleButton2 = new RibbonToggleButton
+				btnLockX.PropertyChanged += BtnLockX_PropertyChanged;
+				RibbonToggleButton btnLockY = new RibbonToggleButton
 				{
 					Id = "LOCK_Y",
-					CommandParameter = "ObleRa_LOCK_Y",
+					CommandParameter = LOCK_Y,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("locky") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton2.PropertyChanged += BtnLockY_PropertyChanged;
-				RibbonToggleButton ribbonToggleButton3 = new RibbonToggleButton
+				btnLockY.PropertyChanged += BtnLockY_PropertyChanged;
+				RibbonToggleButton btnLockZ = new RibbonToggleButton
 				{
 					Id = "LOCK_Z",
-					CommandParameter = "ObleRa_LOCK_Z",
+					CommandParameter = LOCK_Z,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("lockz") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton3.PropertyChanged += BtnLockZ_PropertyChanged;
-				RibbonPanelSource ribbonPanelSource3 = new RibbonPanelSource
+				btnLockZ.PropertyChanged += BtnLockZ_PropertyChanged;
+				RibbonPanelSource modesPanelSource = new RibbonPanelSource
 				{
 					Title = PCResources.Resx.GetString("Lock_fix_axes", ""),
-					Id = "ObleRa_BTNMODES"
+					Id = ELNERIO_LOCK_MODE_ID
 				};
-				ribbonPanelSource3.Items.Add(ribbonSplitButton);
-				ribbonPanelSource3.Items.Add(ribbonToggleButton);
-				ribbonPanelSource3.Items.Add(ribbonToggleButton2);
-				ribbonPanelSource3.Items.Add(ribbonToggleButton3);
-				RibbonToggleButton ribbonToggleButton4 = new RibbonToggleButton
+				modesPanelSource.Items.Add(btnLockFixMode);
+				modesPanelSource.Items.Add(btnLockX);
+				modesPanelSource.Items.Add(btnLockY);
+				modesPanelSource.Items.Add(btnLockZ);
+				RibbonToggleButton btnSetZ = new RibbonToggleButton
 				{
 					Text = PCResources.Resx.GetString("Set_Z", ""),
 					ToolTip = PCResources.Resx.GetString("Set_Z_Tooltip", ""),
 					Id = "SET_Z",
-					CommandParameter = "ObleRa_SET_Z",
+					CommandParameter = SET_Z,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("lockz") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton4.PropertyChanged += BtnSetZ_PropertyChanged;
-				RibbonToggleButton ribbonToggleButton5 = new RibbonToggleButton
+				btnSetZ.PropertyChanged += BtnSetZ_PropertyChanged;
+				RibbonToggleButton btn2D = new RibbonToggleButton
 				{
 					ToolTip = PCResources.Resx.GetString("P_2D_Tooltip", ""),
 					Id = "2D",
-					CommandParameter = "ObleRa_P2D",
+					CommandParameter = P2D,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("2D") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton5.PropertyChanged += Btn2D_PropertyChanged;
-				RibbonToggleButton ribbonToggleButton6 = new RibbonToggleButton
+				btn2D.PropertyChanged += Btn2D_PropertyChanged;
+				RibbonToggleButton btnP_XY_Z = new RibbonToggleButton
 				{
 					Text = PCResources.Resx.GetString("P_XY_Z", ""),
 					ToolTip = PCResources.Resx.GetString("P_XY_Z_Tooltip", ""),
 					Id = "P_XY_Z",
-					CommandParameter = "ObleRa_P_XY_Z",
+					CommandParameter = P_XY_Z,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("Punkt_xyz") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				ribbonToggleButton6.PropertyChanged += btnP_XY_Z_PropertyChanged;
-				RibbonPanelSource ribbonPanelSource4 = new RibbonPanelSource
+				btnP_XY_Z.PropertyChanged += btnP_XY_Z_PropertyChanged;
+				RibbonPanelSource specialPanelSource = new RibbonPanelSource
 				{
 					Title = PCResources.Resx.GetString("Utilities", ""),
-					Id = "ObleRa_BTNSPECIAL"
+					Id = ELNERIO_Special_Coordinates
 				};
-				ribbonPanelSource4.Items.Add(ribbonToggleButton4);
-				ribbonPanelSource4.Items.Add(ribbonToggleButton5);
-				ribbonPanelSource4.Items.Add(ribbonToggleButton6);
-				RibbonButton ribbonButton7 = new RibbonButton
+				specialPanelSource.Items.Add(btnSetZ);
+				specialPanelSource.Items.Add(btn2D);
+				specialPanelSource.Items.Add(btnP_XY_Z);
+				RibbonButton btnOptions = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("btnOptions", ""),
 					ToolTip = PCResources.Resx.GetString("btnOptions", ""),
 					Id = "Options",
-					CommandParameter = "ObleRa_OPTIONS",
+					CommandParameter = OPTIONS,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("options") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonPanelSource ribbonPanelSource5 = new RibbonPanelSource
+				RibbonPanelSource optionsPanelSource = new RibbonPanelSource
 				{
 					Title = PCResources.Resx.GetString("btnOptions", ""),
 					Id = "ObleRa_OPTIONS"
 				};
-				ribbonPanelSource5.Items.Add(ribbonButton7);
-				RibbonButton ribbonButton8 = new RibbonButton
+				optionsPanelSource.Items.Add(btnOptions);
+				RibbonButton btnAbout = new RibbonButton
 				{
 					Text = PCResources.Resx.GetString("RIBBON_NAME_ABOUT", ""),
 					ToolTip = PCResources.Resx.GetString("RIBBON_NAME_ABOUT", ""),
 					Id = "About",
-					CommandParameter = "ObleRa_ABOUT",
+					CommandParameter = ABOUT,
 					ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("about") + ".png"),
 					ButtonStyle = RibbonButtonStyle.LargeWithoutText
 				};
-				RibbonPanelSource ribbonPanelSource6 = new RibbonPanelSource
+				RibbonPanelSource aboutPanelSource = new RibbonPanelSource
 				{
 					Title = PCResources.Resx.GetString("RIBBON_NAME_ABOUT", ""),
 					Id = "ObleRa_ABOUT"
 				};
-				ribbonPanelSource6.Items.Add(ribbonButton8);
-				RibbonPanel item = new RibbonPanel
+				aboutPanelSource.Items.Add(btnAbout);
+				RibbonPanel obleRaPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource
+					Source = obleRaPanelSource
 				};
-				RibbonPanel item2 = new RibbonPanel
+				RibbonPanel modesPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource3
+					Source = modesPanelSource
 				};
-				RibbonPanel item3 = new RibbonPanel
+				RibbonPanel specialPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource4
+					Source = specialPanelSource
 				};
-				RibbonPanel item4 = new RibbonPanel
+				RibbonPanel optionsPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource5
+					Source = optionsPanelSource
 				};
-				RibbonPanel item5 = new RibbonPanel
+				RibbonPanel aboutPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource6
+					Source = aboutPanelSource
 				};
-				RibbonPanel item6 = new RibbonPanel
+				RibbonPanel lispPanel = new RibbonPanel
 				{
-					Source = ribbonPanelSource2
+					Source = lispPanelSource
 				};
-				ribbonTab.Panels.Add(item);
-				ribbonTab.Panels.Add(item2);
-				ribbonTab.Panels.Add(item3);
-				ribbonTab.Panels.Add(item6);
-				ribbonTab.Panels.Add(item4);
-				ribbonTab.Panels.Add(item5);
+				ribbonTab.Panels.Add(obleRaPanel);
+				ribbonTab.Panels.Add(modesPanel);
+				ribbonTab.Panels.Add(specialPanel);
+				ribbonTab.Panels.Add(lispPanel);
+				ribbonTab.Panels.Add(optionsPanel);
+				ribbonTab.Panels.Add(aboutPanel);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				TELRINEX.Common.Logs.Log.WriteAsync(ex2.ToString());
+				TELRINEX.Common.Logs.Log.WriteAsync(ex.ToString());
 			}
 		}
 
@@ -397,29 +397,29 @@ namespace ELNERIO
 			RibbonControl ribbon = ComponentManager.Ribbon;
 			// FindTab and FindPanel results are used without null checks, so calling this before
 			// CreateButtons has added the tab throws.
-			RibbonTab ribbonTab = ribbon.FindTab("ObleRa");
+			RibbonTab ribbonTab = ribbon.FindTab(PC_TAB_ID);
 			// Every call brings the ObleRa tab to the front.
 			ribbon.ActiveTab = ribbonTab;
-			RibbonPanel ribbonPanel = ribbonTab.FindPanel("ObleRa_OBLERA");
-			RibbonPanel ribbonPanel2 = ribbonTab.FindPanel("ObleRa_OPTIONS");
-			ribbonPanel2.IsEnabled = enabled;
-			RibbonPanel ribbonPanel3 = ribbonTab.FindPanel("ObleRa_BTNMODES");
-			ribbonPanel3.IsEnabled = enabled;
-			RibbonPanel ribbonPanel4 = ribbonTab.FindPanel("ObleRa_LSPCOMMANDS");
-			ribbonPanel4.IsEnabled = enabled;
-			RibbonPanel ribbonPanel5 = ribbonTab.FindPanel("ObleRa_BTNSPECIAL");
-			ribbonPanel5.IsEnabled = enabled;
+			RibbonPanel obleRaPanel = ribbonTab.FindPanel(PCAB_PANEL_ID);
+			RibbonPanel optionsPanel = ribbonTab.FindPanel("ObleRa_OPTIONS");
+			optionsPanel.IsEnabled = enabled;
+			RibbonPanel modesPanel = ribbonTab.FindPanel(ELNERIO_LOCK_MODE_ID);
+			modesPanel.IsEnabled = enabled;
+			RibbonPanel lispPanel = ribbonTab.FindPanel(ELNERIO_LISP_Commands);
+			lispPanel.IsEnabled = enabled;
+			RibbonPanel specialPanel = ribbonTab.FindPanel(ELNERIO_Special_Coordinates);
+			specialPanel.IsEnabled = enabled;
 			// Only the license panel's items are walked here: the Activate/Deactivate button is
 			// kept enabled and relabelled, while every other item in that panel follows the
 			// enabled flag.
-			foreach (RibbonItem item2 in ribbonPanel.Source.Items)
+			foreach (RibbonItem item in obleRaPanel.Source.Items)
 			{
 				// One button serves both roles; its Id and CommandParameter are rewritten each
 				// call, so it has to be matched under either Id. When disabled it offers
 				// activation, and when enabled it offers deactivation.
-				if (item2.Id == "ObleRa_ACTIVATE" || item2.Id == "ObleRa_DEACTIVATE")
+				if (item.Id == ACTIVATE || item.Id == DEACTIVATE)
 				{
-					RibbonButton ribbonButton = item2 as RibbonButton;
+					RibbonButton ribbonButton = item as RibbonButton;
 					ribbonButton.ImagePath = Path.Combine(DirName, "Resources\\img\\" + GetImageWithTheme("power") + ".png");
 					ribbonButton.ButtonStyle = RibbonButtonStyle.LargeWithoutText;
 					if (!enabled)
@@ -428,38 +428,38 @@ namespace ELNERIO
 						ribbonButton.ToolTip = PCResources.Resx.GetString("btnActiveToolTip", "");
 						// The Id changes along with the command, so a later lookup by the old Id
 						// will not find this button.
-						ribbonButton.Id = "ObleRa_ACTIVATE";
-						ribbonButton.CommandParameter = "ObleRa_ACTIVATE";
+						ribbonButton.Id = ACTIVATE;
+						ribbonButton.CommandParameter = ACTIVATE;
 					}
 					else
 					{
 						ribbonButton.Text = PCResources.Resx.GetString("btnDeActiveLicense", "");
 						ribbonButton.ToolTip = PCResources.Resx.GetString("btnDeActiveToolTip", "");
-						ribbonButton.Id = "ObleRa_DEACTIVATE";
-						ribbonButton.CommandParameter = "ObleRa_DEACTIVATE";
+						ribbonButton.Id = DEACTIVATE;
+						ribbonButton.CommandParameter = DEACTIVATE;
 					}
 				}
 				else
 				{
-					item2.IsEnabled = enabled;
+					item.IsEnabled = enabled;
 				}
 			}
 			// The panels themselves were disabled above; this pass also sets each item inside
 			// them, so items and panels agree.
-			RibbonPanel[] source = new RibbonPanel[4]
+			RibbonPanel[] otherPanels = new RibbonPanel[4]
 			{
-				ribbonPanel3,
-				ribbonPanel2,
-				ribbonPanel5,
-				ribbonPanel4
+				modesPanel,
+				optionsPanel,
+				specialPanel,
+				lispPanel
 			};
-			foreach (RibbonPanel item in source)
+			foreach (RibbonPanel panel in otherPanels)
 			{
-				foreach (RibbonItem item3 in item.Source.Items)
+				foreach (RibbonItem item in panel.Source.Items)
 				{
-					if (!(item3.Id == "ObleRa_ACTIVATE") && !(item3.Id == "ObleRa_DEACTIVATE"))
+					if (!(item.Id == ACTIVATE) && !(item.Id == DEACTIVATE))
 					{
-						item3.IsEnabled = enabled;
+						item.IsEnabled = enabled;
 					}
 				}
 			}
@@ -508,23 +508,23 @@ namespace ELNERIO
 		private static List<string> getCommandsFromLspFile(string filePath)
 		{
 			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> lines = new List<string>();
 			try
 			{
 				// A read failure anywhere returns an empty list for this file, and the error is
 				// logged.
-				list2 = File.ReadAllLines(filePath).ToList();
-				foreach (string item in list2)
+				lines = File.ReadAllLines(filePath).ToList();
+				foreach (string item in lines)
 				{
 					if (item.StartsWith("(defun c:", StringComparison.InvariantCultureIgnoreCase))
 					{
-						string text = item.Split(':')[1];
-						string text2 = text.Split(' ')[0];
-						if (text2.Contains("JB_PC_Tools"))
+						string afterColon = item.Split(':')[1];
+						string commandName = afterColon.Split(' ')[0];
+						if (commandName.Contains("JB_PC_Tools"))
 						{
 							continue;
 						}
-						list.Add(text2);
+						list.Add(commandName);
 					}
 				}
 			}
