@@ -19,9 +19,9 @@ namespace ELNERIO
         public static void ELNERIO_ABOUT()
         {
             // The using block disposes the About form once the modal dialog returns.
-            using (FrmAbout fl = new FrmAbout())
+            using (FrmAbout frmAbout = new FrmAbout())
             {
-                fl.ShowDialog();
+                frmAbout.ShowDialog();
                
             }
         }
@@ -43,9 +43,9 @@ namespace ELNERIO
         [CommandMethod("ObleRa_OPTIONS")]
         public static void ELNERIO_OPTIONS()
         {
-            using (FrmSettings Options = new FrmSettings())
+            using (FrmSettings frmSettings = new FrmSettings())
             {
-                Options.ShowDialog();
+                frmSettings.ShowDialog();
             }
         }
         
@@ -64,8 +64,8 @@ namespace ELNERIO
         [CommandMethod("ObleRa_CONNECT_OBLERA")]
         public static void ELNERIO_CONNECT_OBLERA()
         {
-            CONNECT_OBLERA cmdObleRa = new Command.CONNECT_OBLERA();
-            cmdObleRa.RunCommand();
+            CONNECT_OBLERA cmdConnect = new Command.CONNECT_OBLERA();
+            cmdConnect.RunCommand();
         }
 
         [CommandMethod("ObleRa_LOCK_X")]
@@ -78,50 +78,50 @@ namespace ELNERIO
         [CommandMethod("ObleRa_LOCK_Y")]
         public static void ELNERIO_LOCK_Y()
         {
-            LOCK_Y cmdLockX = new Command.LOCK_Y();
-            cmdLockX.RunCommand();
+            LOCK_Y cmdLockY = new Command.LOCK_Y();
+            cmdLockY.RunCommand();
         }
 
         [CommandMethod("ObleRa_LOCK_Z")]
         public static void ELNERIO_LOCK_Z()
         {
-            LOCK_Z cmdLockX = new Command.LOCK_Z();
-            cmdLockX.RunCommand();
+            LOCK_Z cmdLockZ = new Command.LOCK_Z();
+            cmdLockZ.RunCommand();
         }
 
         [CommandMethod("ObleRa_SET_Z")]
         public static void ELNERIO_SET_Z()
         {
-            SET_Z cmdLockX = new Command.SET_Z();
-            cmdLockX.RunCommand();
+            SET_Z cmdSetZ = new Command.SET_Z();
+            cmdSetZ.RunCommand();
         }
 
         [CommandMethod("ObleRa_P2D")]
         public static void ELNERIO_P2D()
         {
-            P2D cmdLockX = new Command.P2D();
-            cmdLockX.RunCommand();
+            P2D cmdP2D = new Command.P2D();
+            cmdP2D.RunCommand();
         }
 
         [CommandMethod("ObleRa_P_XY_Z")]
         public static void ELNERIO_P_XY_Z()
         {
-            P_XY_Z cmdLockX = new Command.P_XY_Z();
-            cmdLockX.RunCommand();
+            P_XY_Z cmdP_XY_Z = new Command.P_XY_Z();
+            cmdP_XY_Z.RunCommand();
         }
 
         [CommandMethod("ObleRa_LOCK_MODE")]
         public static void ELNERIO_CONNECT_LOCK_MODE()
         {
-            CONNECT_LOCK_MODE cmdLockX = new Command.CONNECT_LOCK_MODE();
-            cmdLockX.RunCommand();
+            CONNECT_LOCK_MODE cmdLockMode = new Command.CONNECT_LOCK_MODE();
+            cmdLockMode.RunCommand();
         }
 
         [CommandMethod("ObleRa_FIX_MODE")]
         public static void ELNERIO_CONNECT_FIX_MODE()
         {
-            CONNECT_FIX_MODE cmdLockX = new Command.CONNECT_FIX_MODE();
-            cmdLockX.RunCommand();
+            CONNECT_FIX_MODE cmdFixMode = new Command.CONNECT_FIX_MODE();
+            cmdFixMode.RunCommand();
         }
 
         [CommandMethod("ObleRa_CONNECT_MARKER")]
@@ -157,8 +157,8 @@ namespace ELNERIO
         [CommandMethod("ObleRa_CREATE_MODELLINE_PROJECTION")]
         public static void ELNERIO_CREATEMODELLINEPROJECTION()
         {
-            CreateModelLineProjection createmodelline = new Command.CreateModelLineProjection();
-            createmodelline.RunCommand();
+            CreateModelLineProjection createModelLineProjection = new Command.CreateModelLineProjection();
+            createModelLineProjection.RunCommand();
         }
 
         /// <summary>
@@ -181,8 +181,8 @@ namespace ELNERIO
         [CommandMethod("ObleRa_VIEWLOG")]
         public static void ELNERIO_VIEWLOG()
         {
-            ViewLog createmodelline = new Command.ViewLog();
-            createmodelline.RunCommand();
+            ViewLog viewLog = new Command.ViewLog();
+            viewLog.RunCommand();
         }
 
     }
