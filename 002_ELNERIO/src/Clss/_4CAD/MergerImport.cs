@@ -40,7 +40,7 @@ namespace ELNERIO.Clss._4CAD
         {
             // Newer tool versions above 3.3 keep the path in the first reference entry; older ones
             // keep it directly on the process.
-            string file = Path.GetFullPath(InterfaceListener.LSE_VERSION > (decimal)3.3 ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value);
+            string file = Path.GetFullPath(InterfaceListener.LSE_VERSION > 3.3m ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value);
             string fileName = Path.GetFileName(file);
 
             if (!File.Exists(file)) System.Windows.Forms.MessageBox.Show(file + " does not exist.");
@@ -116,22 +116,21 @@ namespace ELNERIO.Clss._4CAD
                                 if (maxY < newY) maxY = newY;
                             }
 
-                            // Corners are built from the min/max bounds and are named by role
-                            // below: minXminY is the origin, maxXminY sets the width and maxXmaxY
-                            // sets the height.
-                            Vector3d maxXmaxY = new Vector3d(minX, maxY, 0);
+                            // Corners are built from the min/max bounds: minXminY is the origin,
+                            // maxXminY sets the width and minXmaxY sets the height.
+                            Vector3d minXmaxY = new Vector3d(minX, maxY, 0);
                             Vector3d minXminY = new Vector3d(minX, minY, 0);
                             Vector3d maxXminY = new Vector3d(maxX, minY, 0);
-                            Vector3d minXmaxY = new Vector3d(maxX, maxY, 0);
+                            Vector3d maxXmaxY = new Vector3d(maxX, maxY, 0);
 
 
                             // Rounded to 4 decimals before unit conversion. Example: u range 0 to
                             // 2 and v range 0 to 1 give width (2,0,0) and height (0,1,0) before
                             // conversion.
-                            maxXmaxY = PointUtil.UnitConvert(PointUtil.roundP3d(maxXmaxY, 4), true);
+                            minXmaxY = PointUtil.UnitConvert(PointUtil.roundP3d(minXmaxY, 4), true);
                             minXminY = PointUtil.UnitConvert(PointUtil.roundP3d(minXminY, 4), true);
                             maxXminY = PointUtil.UnitConvert(PointUtil.roundP3d(maxXminY, 4), true);
-                            minXmaxY = PointUtil.UnitConvert(PointUtil.roundP3d(minXmaxY, 4), true);
+                            maxXmaxY = PointUtil.UnitConvert(PointUtil.roundP3d(maxXmaxY, 4), true);
 
                             #endregion
 
@@ -142,7 +141,7 @@ namespace ELNERIO.Clss._4CAD
 
 
                                 Vector3d wdt = maxXminY - minXminY;
-                                Vector3d hgt = maxXmaxY - minXminY;
+                                Vector3d hgt = minXmaxY - minXminY;
                                 Point3d InsertionPoint = new Point3d(minXminY.X, minXminY.Y, minXminY.Z);
 
                                 Log.WriteAsync("#InsPt:" + InsertionPoint.ToString() + ",width:" + wdt.ToString() + ",height:" + hgt.ToString());
@@ -186,7 +185,7 @@ namespace ELNERIO.Clss._4CAD
         {
             // Resolves the path the same way as on insert; the image is removed only when the file
             // still exists on disk.
-            string file = Path.GetFullPath(InterfaceListener.LSE_VERSION > (decimal)3.3 ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value);
+            string file = Path.GetFullPath(InterfaceListener.LSE_VERSION > 3.3m ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value);
 
             if (!File.Exists(file)) System.Windows.Forms.MessageBox.Show(file + " does not exist.");
             else
@@ -195,9 +194,8 @@ namespace ELNERIO.Clss._4CAD
                 {
                     // Grup of img to delete
                     string[] imgToDelete = {file};
-                    var cloudList = from key in imgToDelete select key;
                     // Delete functions
-                    ImageUtil.Delete(cloudList);
+                    ImageUtil.Delete(imgToDelete);
                 }
                 catch (System.Exception ex)
                 {
