@@ -82,8 +82,8 @@ namespace ELNERIO.Clss
         public static ObjectId PostToDatabase(Entity entity)
         {
             ObjectId objectId = ObjectId.Null;
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
             using (Transaction transaction = database.TransactionManager.StartTransaction())
             {
                 if (entity.XData != null)
@@ -138,8 +138,8 @@ namespace ELNERIO.Clss
         /// </summary>
         public static void CreateNamedView(string viewName, bool makeCurrent = true)
         {
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
             using (Teigha.DatabaseServices.Transaction transaction = database.TransactionManager.StartTransaction())
             {
                 ViewTable vtable = transaction.GetObject(database.ViewTableId, OpenMode.ForRead) as ViewTable;
@@ -153,7 +153,7 @@ namespace ELNERIO.Clss
                         transaction.AddNewlyCreatedDBObject(viewTableRecord, true);
                         if (makeCurrent)
                         {
-                            startApp.Editor.SetCurrentView(viewTableRecord);
+                            doc.Editor.SetCurrentView(viewTableRecord);
                         }
                     }
                     transaction.Commit();
@@ -167,10 +167,10 @@ namespace ELNERIO.Clss
         /// </summary>
         public static void CreateNamedView(ViewTableRecord viewTableRecord, bool makeCurrent = true)
         {
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
 
-            using (startApp.LockDocument())
+            using (doc.LockDocument())
             using (Teigha.DatabaseServices.Transaction transaction = database.TransactionManager.StartTransaction())
             {
                 ViewTable vtable = transaction.GetObject(database.ViewTableId, OpenMode.ForRead) as ViewTable;
@@ -215,8 +215,8 @@ namespace ELNERIO.Clss
         /// </summary>
         public static void DeleteNamedView(string viewName)
         {
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
             using (Teigha.DatabaseServices.Transaction transaction = database.TransactionManager.StartTransaction())
             {
                 ViewTable vtable = transaction.GetObject(database.ViewTableId, OpenMode.ForRead) as ViewTable;
@@ -320,9 +320,9 @@ namespace ELNERIO.Clss
         /// </summary>
         public static Entity PickFace()
         {
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
-            Editor ed = startApp.Editor;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
+            Editor ed = doc.Editor;
 
             SubentityType subentType = SubentityType.Face;
 

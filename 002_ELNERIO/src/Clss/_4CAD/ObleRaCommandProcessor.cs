@@ -92,11 +92,11 @@ namespace ELNERIO.Clss._4CAD
             {
                 // Older tool versions send no unit, so meters ("E") are assumed.
                 string unit = "E";
-                if (InterfaceListener.LSE_VERSION > (decimal)3.3)
+                if (InterfaceListener.LSE_VERSION > 3.3m)
                 {
                     unit = GetCADUnit(element.Export.unit);
                 }
-                string file = InterfaceListener.LSE_VERSION > (decimal)3.3 ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value;
+                string file = InterfaceListener.LSE_VERSION > 3.3m ? element.Process.References.FilePath[0].Value : element.Process.FilePath.Value;
                 // The text after the last dot is taken as the extension; a path with no dot gives
                 // the whole path.
                 string fileExtension = file.Split('.').Last();
@@ -165,8 +165,8 @@ namespace ELNERIO.Clss._4CAD
         {
             // Erases every entry of the point cloud extension dictionary, not just the one for
             // this element, then purges the erased ids.
-            var startApp = Application.DocumentManager.MdiActiveDocument;
-            Database database = startApp.Database;
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            Database database = doc.Database;
             using (Transaction transaction = database.TransactionManager.StartTransaction())
             {
                 ObjectIdCollection acObjIdColl = null;

@@ -437,7 +437,7 @@ namespace ELNERIO.Clss._4CAD
                             if (!File.Exists(imageSource))
                             {
                                 MessageBox.Show($"{imageSource} does not exist.");
-                                continue;;
+                                continue;
                             }
                             DBDictionary imageDict = trans.GetObject(imageDictId, OpenMode.ForRead) as DBDictionary;
                             //Check if image exists in drawing
@@ -475,8 +475,7 @@ namespace ELNERIO.Clss._4CAD
                                 Vector3d p1 = imageRightbottom - imageLeftbottom;
                                 Vector3d p2 = imageLeftupper - imageLeftbottom;
                                 Point3d p3 = new Point3d(imageLeftbottom.X, imageLeftbottom.Y, imageLeftbottom.Z);
-                                string temp = "#InsPt:" + p3 + ",width:" + p1 + ",height:" + p2;
-                                Log.WriteAsync(temp);
+                                Log.WriteAsync("#InsPt:" + p3 + ",width:" + p1 + ",height:" + p2);
                                 // The orientation uses the tile's own edge vectors as U and V, so
                                 // each image is stretched and rotated onto its four corners.
                                 CoordinateSystem3d cDir = new CoordinateSystem3d(p3, p1, p2);

@@ -80,19 +80,19 @@ namespace ELNERIO.Clss._4CAD
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                LayerTable tWOrk = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
-                if (!tWOrk.Has(layerName))
+                LayerTable layerTable = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+                if (!layerTable.Has(layerName))
                 {
                     return "Layer '" + layerName + "' not found.";
                 }
 
                 // Make layer "0" the current layer
-                db.Clayer = tWOrk["0"];
+                db.Clayer = layerTable["0"];
 
                 // Get layerId
                 try
                 {
-                    ObjectId layId = tWOrk[layerName];
+                    ObjectId layId = layerTable[layerName];
                     // The layer was just replaced as current by "0", so this only matches when the
                     // element's layer is itself "0".
                     if (db.Clayer == layId)
