@@ -314,7 +314,7 @@ namespace ELNERIO.Command
                     var checkPointIsFromTopView = PointUtil.isPointFromTopView(point, element.Geometry.Origin3d);
                     if (!checkPointIsFromTopView)
                     {
-                        var show = System.Windows.Forms.MessageBox.Show("The first point has to be clicked on a Top View");
+                        System.Windows.Forms.MessageBox.Show("The first point has to be clicked on a Top View");
                         return;
                     }
                     // The plan pick only stores X and Y and sends nothing; the height pick below
@@ -339,12 +339,11 @@ namespace ELNERIO.Command
             }
 
 
-            string strPoint = string.Empty;
 
 
 
             // In 2D mode only X,Y is sent, so Z, including any set Z, is dropped.
-            strPoint = GetPointWithUniFormat(vPoint, GetPointDimension());
+            string strPoint = GetPointWithUniFormat(vPoint, GetPointDimension());
 
             // The trailing space ends the coordinate input at the active prompt.
             BCADCommandUtil.SendCommand(strPoint + " ", "\r\n");
@@ -354,7 +353,7 @@ namespace ELNERIO.Command
 
         static string GetPointWithUniFormat(Vector3d vPoint, PointDimension pointDimension)
         {
-            string pont = "";
+            string point;
 
 
             string strPointX, strPointY, strPointZ;
@@ -376,14 +375,14 @@ namespace ELNERIO.Command
             if (pointDimension == PointDimension.Point2D)
             {
                 // Example: (1.5, 2, 3) in 2D mode gives "1.5,2".
-                pont = strPointX + "," + strPointY;
+                point = strPointX + "," + strPointY;
             }
             else
             {
-                pont = strPointX + "," + strPointY + "," + strPointZ;
+                point = strPointX + "," + strPointY + "," + strPointZ;
             }
 
-            return pont;
+            return point;
         }
 
         static PointDimension GetPointDimension()

@@ -19,18 +19,18 @@ namespace ELNERIO.Command
             Editor ed = dwg.Editor;
 
             // Select First Marker
-            var firstpEO = new PromptEntityOptions(PCResources.Resx.GetString("MARKER.SELECT_FIRST", ""));
-            firstpEO.SetRejectMessage(PCResources.Resx.GetString("SELECTION.IS_NOT_MARKER", ""));
+            var markerOptions = new PromptEntityOptions(PCResources.Resx.GetString("MARKER.SELECT_FIRST", ""));
+            markerOptions.SetRejectMessage(PCResources.Resx.GetString("SELECTION.IS_NOT_MARKER", ""));
             // Restricts picks to DBPoint entities, including derived classes; any other entity
             // shows the reject message.
-            firstpEO.AddAllowedClass(typeof(DBPoint), true);
-            PromptEntityResult firstResult = ed.GetEntity(firstpEO);
+            markerOptions.AddAllowedClass(typeof(DBPoint), true);
+            PromptEntityResult firstResult = ed.GetEntity(markerOptions);
             // Select Second Marker
             if (firstResult.Status == PromptStatus.OK)
             {
                 ObjectId firstObjecId = firstResult.ObjectId;
-                firstpEO.Message = PCResources.Resx.GetString("MARKER.SELECT_SECOND", "");
-                PromptEntityResult secondResult = ed.GetEntity(firstpEO);
+                markerOptions.Message = PCResources.Resx.GetString("MARKER.SELECT_SECOND", "");
+                PromptEntityResult secondResult = ed.GetEntity(markerOptions);
                 if (secondResult.Status == PromptStatus.OK)
                 {
                     ObjectId secondObjecId = secondResult.ObjectId;
@@ -40,17 +40,17 @@ namespace ELNERIO.Command
                     Point3d SecondP3d=new Point3d();
                     using (Transaction tr = db.TransactionManager.StartTransaction())
                     {
-                        DBPoint firstdBPoint = tr.GetObject(firstObjecId, OpenMode.ForRead) as DBPoint;
-                        if (firstdBPoint != null)
+                        DBPoint dbPoint = tr.GetObject(firstObjecId, OpenMode.ForRead) as DBPoint;
+                        if (dbPoint != null)
                         {
-                            FirstP3d = firstdBPoint.Position;
+                            FirstP3d = dbPoint.Position;
                         }
                         // If either object is not a DBPoint, its position stays at the origin, so
                         // the line then starts or ends at 0,0,0.
-                        firstdBPoint = tr.GetObject(secondObjecId, OpenMode.ForRead) as DBPoint;
-                        if (firstdBPoint != null)
+                        dbPoint = tr.GetObject(secondObjecId, OpenMode.ForRead) as DBPoint;
+                        if (dbPoint != null)
                         {
-                            SecondP3d = firstdBPoint.Position;
+                            SecondP3d = dbPoint.Position;
                         }
 
                         tr.Commit();

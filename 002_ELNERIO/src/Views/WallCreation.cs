@@ -100,8 +100,6 @@ namespace ELNERIO.Views
             // control's Maximum of 100000 throws when assigned.
             numHeight.Value = Decimal.Parse(BricscadApp.GetSystemVariable("PSOLHEIGHT").ToString());
             numWidth.Value = Decimal.Parse(BricscadApp.GetSystemVariable("PSOLWIDTH").ToString());
-
-            Database db = HostApplicationServices.WorkingDatabase;
         }
 
         /// <summary>
@@ -149,7 +147,7 @@ namespace ELNERIO.Views
 
                         rtbCommands.Text += "(2) " + PCResources.Resx.GetString("SUCCESS_PICKPOINT") + "\n";
 
-                        bool isRoom = CreateWalls(wallPoints);
+                        CreateWalls(wallPoints);
                         wallPoints.Clear();
                     }
                 }
