@@ -58,12 +58,12 @@ namespace ELNERIO
         /// <summary>
         /// Shown modally, so the host waits until the update notice is closed.
         /// </summary>
-        private void UpdateChecker_OnNewVersion(LSEPackages obj)
+        private void UpdateChecker_OnNewVersion(LSEPackages packages)
         {
             using (FrmUpdateInfo frmNewVersion = new FrmUpdateInfo())
             {
                 frmNewVersion.BringToFront();
-                frmNewVersion.lSEPackages = obj;
+                frmNewVersion.lSEPackages = packages;
                 frmNewVersion.ShowDialog();
             }
         }

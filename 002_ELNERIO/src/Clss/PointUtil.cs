@@ -93,7 +93,7 @@ namespace ELNERIO.Clss
 
             // Exact equality is used after rounding; any X or Y difference of 0.0001 or more fails
             // the top-view test.
-            return (CameraPosition.X == CameraTarget.X && CameraPosition.Y == CameraTarget.Y) ? true : false;
+            return CameraPosition.X == CameraTarget.X && CameraPosition.Y == CameraTarget.Y;
         }
     }
 }

@@ -119,10 +119,10 @@ namespace ELNERIO.Views
         {
             // Settings are saved on every close, including the title-bar close, not only through
             // the Finish button.
-            WriteIneFileData();
+            WriteSettingsFile();
         }
 
-        private void WriteIneFileData()
+        private void WriteSettingsFile()
         {
             SettingInfo settings = new SettingInfo
             {
@@ -169,14 +169,14 @@ namespace ELNERIO.Views
         /// </summary>
         private void ChangePCToolsLanguage()
         {
-            string framePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Load.lsp");
+            string loadLspPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Load.lsp");
             
-            string lsp = File.ReadAllText(framePath);
+            string lsp = File.ReadAllText(loadLspPath);
             Regex r = new Regex(@"\bPC_Tools\w+", RegexOptions.IgnoreCase);
             string lispToolName = getLispToolNameForLanguage();
             lsp = r.Replace(lsp, lispToolName);
 
-            File.WriteAllText(framePath, lsp);
+            File.WriteAllText(loadLspPath, lsp);
         }
 
         private string getLispToolNameForLanguage()

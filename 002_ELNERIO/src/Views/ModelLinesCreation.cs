@@ -92,9 +92,7 @@ namespace ELNERIO.Views
                 end = UtilsBricsCAD.ProjectOnto(plane, end);
             }
 
-            bool result = false;
-
-            result = UtilsBricsCAD.CreateMarker(lstPoints);
+            bool result = UtilsBricsCAD.CreateMarker(lstPoints);
 
             result = (LineUtil.CreateLine(start, middle, null)).IsNull == false;
             result = (LineUtil.CreateLine(middle, end, null)).IsNull == false;
